@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Braletor.Galrovio.Revit.Connectors.Base;
+using Braletor.Galrovio.Revit.Extensions;
+using Braletor.Galrovio.Tools.Extensions;
+
+namespace Braletor.Galrovio.Revit.Connectors.Conduits
+{
+    /// <summary>
+    /// Tee fitting for three cut conduit segments; uses only the fitting's cable tray and conduit
+    /// domain connectors.
+    /// </summary>
+    internal class ConduitTeeConnector : MEPCurveTeeConnector<Conduit>
+    {
+        protected override void TeeConnect(MEPCurveConnectContext<Conduit> context, Conduit brokenCurve1, Conduit brokenCurve2, Conduit brokenCurve3, FamilyInstance teeInstance)
+        {
+            // Any missing input leaves the tee unconnected and unrotated; there is no error.
+            if (context == null || brokenCurve1 == null || brokenCurve2 == null || brokenCurve3 == null || teeInstance == null)
+            {
+                return;
+            }
+
+            var curves = new[] { brokenCurve1, brokenCurve2, brokenCurve3 };
+            // The through run is the first two segments whose lines are parallel. If no two are
+            // parallel, nothing is connected.
+            var mainConduitPair = curves.FirstPairOrDefault((conduit1, conduit2) => conduit1.GetBaseCurve<Autodesk.Revit.DB.Line>()?.Direction.IsParalleledWith(conduit2.GetBaseCurve<Autodesk.Revit.DB.Line>().Direction) == true);
+            // The branch is whichever segment is not in the through pair, compared by element Id.
+            var branchConduit = curves.FirstOrDefault(cableTray =>
+                    mainConduitPair != null && mainConduitPair.Item1.Id != cableTray.Id && mainConduitPair.Item2.Id != cableTray.Id);
+
+            if (mainConduitPair == null || branchConduit == null)
+            {
+                return;
+            }
+
+            // The segment end nearest the joint is the cut end that faces the tee.
+            var mainConnector1 = mainConduitPair.Item1.GetConnectorNearestToPoint(context.Joint);
+
+            var mainConnector2 = mainConduitPair.Item2.GetConnectorNearestToPoint(context.Joint);
+            var branchConnector = branchConduit.GetConnectorNearestToPoint(context.Joint);
+
+            var connectors = teeInstance.GetPhysicalConnectors(connector => connector.Domain == Domain.DomainCableTrayConduit).ToList();
+            // The tee's through openings are the two whose outward axes are parallel. The branch
+            // opening is the one sharing an origin with neither of them.
+            var mainTeeConnectorPair = connectors.FirstPairOrDefault((connector1, connector2) => connector1.CoordinateSystem.BasisZ.IsParalleledWith(connector2.CoordinateSystem.BasisZ));
+            var branchTeeConnector = connectors.FirstOrDefault(connector =>
+                    mainTeeConnectorPair != null && !mainTeeConnectorPair.Item1.Origin.IsAlmostEqualTo(connector.Origin) && !mainTeeConnectorPair.Item2.Origin.IsAlmostEqualTo(connector.Origin));
+            if (mainTeeConnectorPair == null || branchTeeConnector == null)
+            {
+                return;
+            }
+
+            // 旋转三通，使其支管方向与支管一致
+            var branchAngle = branchTeeConnector.CoordinateSystem.BasisZ.AngleTo(-branchConnector.CoordinateSystem.BasisZ);
+            // A mating opening must face opposite the conduit end, so the angle is taken against
+            // the negated branch axis. The cross product gives the turning axis.
+            var rotateAxis = branchTeeConnector.CoordinateSystem.BasisZ.CrossProduct(branchConnector.CoordinateSystem.BasisZ);
+
+            // Branches already aligned within 1e-6 rad are left unrotated.
+            if (Math.Abs(branchAngle) > 1e-6)
+            {
+                // Opposed axes give a zero cross product with a 180° angle. Turning about the
+                // through axis keeps the run line in place while flipping the branch.
+                if (rotateAxis.IsAlmostEqualTo(XYZ.Zero))
+                {
+                    rotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ;
+                }
+
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, rotateAxis), -branchAngle);
+            }
+
+            // 旋转使其基准线与主管一致
+            var mainAngle = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.AngleTo(-mainConnector1.CoordinateSystem.BasisZ);
+            var mainRotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.CrossProduct(mainConnector1.CoordinateSystem.BasisZ);
+            // A zero axis means the through openings already lie along the run, either way round.
+            // The pairing below handles the reversed case.
+            if (Math.Abs(mainAngle) > 1e-6 && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
+            {
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
+            }
+
+            // An opening whose axis equals the conduit end's axis points the same way, so it
+            // cannot mate; the other opening of the pair is taken.
+            var mainTeeConnector1 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.IsAlmostEqualTo(mainConnector1.CoordinateSystem.BasisZ)
+                ? mainTeeConnectorPair.Item2
+                : mainTeeConnectorPair.Item1;
+
+            var mainTeeConnector2 = mainTeeConnectorPair.Item2.CoordinateSystem.BasisZ.IsAlmostEqualTo(mainConnector2.CoordinateSystem.BasisZ)
+                ? mainTeeConnectorPair.Item1
+                : mainTeeConnectorPair.Item2;
+
+            // Sizes are set after connecting, so each opening takes the size of the segment it
+            // joins.
+            mainConnector1.ConnectTo(mainTeeConnector1);
+            if (mainTeeConnector1.Shape == ConnectorProfileType.Round)
+            {
+                mainTeeConnector1.Radius = mainConnector1.Radius;
+            }
+            else if (branchTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
+            {
+                mainTeeConnector1.Width = mainConnector1.Height;
+                mainTeeConnector1.Height = mainConnector1.Width;
+            }
+            else
+            {
+                mainTeeConnector1.Width = mainConnector1.Width;
+                mainTeeConnector1.Height = mainConnector1.Height;
+            }
+
+            mainConnector2.ConnectTo(mainTeeConnector2);
+            if (mainTeeConnector2.Shape == ConnectorProfileType.Round)
+            {
+                mainTeeConnector2.Radius = mainConnector2.Radius;
+            }
+            else if (branchTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
+            {
+                mainTeeConnector2.Width = mainConnector2.Height;
+                mainTeeConnector2.Height = mainConnector2.Width;
+            }
+            else
+            {
+                mainTeeConnector2.Width = mainConnector2.Width;
+                mainTeeConnector2.Height = mainConnector2.Height;
+            }
+
+            // The branch opening is never transposed; width and height are copied as they are.
+            branchConnector.ConnectTo(branchTeeConnector);
+            if (branchTeeConnector.Shape == ConnectorProfileType.Round)
+            {
+                branchTeeConnector.Radius = branchConnector.Radius;
+            }
+            else
+            {
+                branchTeeConnector.Width = branchConnector.Width;
+                branchTeeConnector.Height = branchConnector.Height;
+            }
+        }
+    }
+}
