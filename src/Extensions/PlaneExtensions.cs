@@ -8,7 +8,7 @@ namespace Braletor.Galrovio.Revit.Extensions
         /// Argument order is origin first, normal second, the reverse of
         /// Plane.CreateByNormalAndOrigin.
         /// </summary>
-        public static Plane Create(XYZ origin, XYZ normal)
+        public static Plane Create(this XYZ origin, XYZ normal)
         {
             return Plane.CreateByNormalAndOrigin(normal, origin);
         }

@@ -49,7 +49,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // An acute elbow is replaced by a short segment copied from the thinner curve. The
             // near end of line 1 is projected onto line 2 to find where the segment lands.
             var projectPoint = context.Line2.Project(context.NearEndToJoint1, false);
-            var isProjectPointInsideLine = context.Line2.ContainsPoint(projectPoint, inclusive: true);
+            var isProjectPointInsideLine = context.Line2.ContainsPoint(projectPoint, true, true);
             // This offset is 0.01 back along the direction from joint 2. When the projection falls
             // on line 2, it is also shifted by the gap from the near end to the projection.
             var vector1 = -context.DirectionFromJoint2 * 0.01;

@@ -148,7 +148,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 //将点投影到平面上
                 var faratestMainCurveJoint2 = joint1Plane.Project(branchCurveJoint);
                 //延长一段距离后再投影，保证主干管与竖直中线的交点可以到达主干管端面
-                var mainCurveOffsetDirection = (faratestMainCurveJoint2 - mainCurveLine.Project(faratestMainCurveJoint2)).Normalize() * farestWidthOfElbow;
+                var mainCurveOffsetDirection = (faratestMainCurveJoint2 - mainCurveLine.Project(faratestMainCurveJoint2, false)).Normalize() * farestWidthOfElbow;
                 // The main line is moved sideways by that offset, toward the branch's far end as
                 // projected, so the bridge is built against the moved line.
                 var mainCurveOffsetTransform = Transform.CreateTranslation(mainCurveOffsetDirection);
@@ -169,12 +169,12 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 if (XYZExtensions.IsPerpendicularWith(branchCurveLine.Direction, mainCurveLine.Direction))
                 {
                     //从跨接管与偏移主干管的交点到其在主干管上的投影点构造一条线
-                    var newLine = Line.CreateBound(mainCurveLine.Project(branchCurveJoint2), branchCurveJoint2);
+                    var newLine = Line.CreateBound(mainCurveLine.Project(branchCurveJoint2, false), branchCurveJoint2);
                     teeBranch = thinnerCurve.Copy().SetBaseLine(newLine);
                     branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, mainCurveJoint3));
                     if (!isThinnerInLine1)
                     {
-                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(branchCurveJoint2)));
+                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(branchCurveJoint2, false)));
                     }
                 }
                 else
@@ -191,7 +191,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                     branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, vertexOfElbow));
                     if (!isThinnerInLine1)
                     {
-                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(vertexOfElbow)));
+                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(vertexOfElbow, false)));
                     }
                 }
 
@@ -360,7 +360,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // bridge; its end is that point projected onto the main run.
             var bridgeLineStartPoint = bridgeLineProjectPlane.Intersect(minorCurveLine);
 
-            var line = Line.CreateBound(majorCurveLine.Project(bridgeLineStartPoint), bridgeLineStartPoint);
+            var line = Line.CreateBound(majorCurveLine.Project(bridgeLineStartPoint, false), bridgeLineStartPoint);
             return line;
         }
 

@@ -3,7 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 
-using Braletor.Galrovio.Revit.CustomExceptions;
+using Braletor.Galrovio.Revit.Exceptions;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Revit.Options;
 using Braletor.Galrovio.Tools.Extensions;

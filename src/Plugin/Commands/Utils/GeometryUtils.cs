@@ -50,7 +50,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
 
             // ComputeReferences makes the returned faces carry references that later API calls can
             // use.
-            var option = new Options()
+            var option = new Autodesk.Revit.DB.Options()
             {
                 ComputeReferences = true
             };
@@ -122,7 +122,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                 return null;
             }
 
-            var option = new Options()
+            var option = new Autodesk.Revit.DB.Options()
             {
                 ComputeReferences = true
             };

@@ -1,0 +1,105 @@
+// A plain stand-in for Revit's API (a CAD host that can't be had here), written from the calls in src/.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    public enum AccessLevel { Public, Vendor, Application }
+
+    public class Field
+    {
+        internal Field(string name, Type valueType)
+        {
+            FieldName = name;
+            ValueType = valueType;
+        }
+
+        public string FieldName { get; }
+        public Type ValueType { get; }
+    }
+
+    /// <summary>A schema, registered for the process by its GUID when finished.</summary>
+    public class Schema
+    {
+        private static readonly Dictionary<Guid, Schema> Registered = new Dictionary<Guid, Schema>();
+        private readonly Dictionary<string, Field> _fields = new Dictionary<string, Field>();
+
+        internal Schema(SchemaBuilder builder)
+        {
+            GUID = builder.Guid;
+            SchemaName = builder.Name;
+            VendorId = builder.VendorId;
+            ReadAccessLevel = builder.ReadAccessLevel;
+            WriteAccessLevel = builder.WriteAccessLevel;
+            builder.Fields.ForEach(f => _fields[f.FieldName] = f);
+        }
+
+        public Guid GUID { get; }
+        public string SchemaName { get; }
+        public string VendorId { get; }
+        public AccessLevel ReadAccessLevel { get; }
+        public AccessLevel WriteAccessLevel { get; }
+
+        public static Schema Lookup(Guid guid) => Registered.TryGetValue(guid, out var schema) ? schema : null;
+
+        public Field GetField(string fieldName) => _fields.TryGetValue(fieldName, out var field) ? field : null;
+
+        internal static Schema Register(Schema schema) => Registered[schema.GUID] = schema;
+    }
+
+    public class SchemaBuilder
+    {
+        internal readonly List<Field> Fields = new List<Field>();
+
+        public SchemaBuilder(Guid guid) => Guid = guid;
+
+        internal Guid Guid { get; }
+        internal string Name { get; private set; }
+        internal string VendorId { get; private set; }
+        internal AccessLevel ReadAccessLevel { get; private set; }
+        internal AccessLevel WriteAccessLevel { get; private set; }
+
+        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { ReadAccessLevel = level; return this; }
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { WriteAccessLevel = level; return this; }
+        public SchemaBuilder SetVendorId(string vendorId) { VendorId = vendorId; return this; }
+        public SchemaBuilder SetSchemaName(string name) { Name = name; return this; }
+
+        public void AddSimpleField(string fieldName, Type fieldType) => Fields.Add(new Field(fieldName, fieldType));
+
+        public Schema Finish() => Schema.Register(new Schema(this));
+    }
+
+    /// <summary>Values of a schema's fields; an entity made without a schema is not valid.</summary>
+    public class Entity
+    {
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public Entity() { }
+
+        public Entity(Schema schema) => Schema = schema;
+
+        internal Entity(Entity source) : this(source.Schema)
+        {
+            foreach (var pair in source._values)
+            {
+                _values[pair.Key] = pair.Value;
+            }
+        }
+
+        public Schema Schema { get; }
+
+        public bool IsValid() => Schema != null;
+
+        public T Get<T>(Field field) => _values.TryGetValue(field.FieldName, out var value) ? (T)value : default(T);
+
+        public void Set<T>(Field field, T value)
+        {
+            if (field == null || !field.ValueType.IsAssignableFrom(typeof(T)))
+            {
+                throw new Exceptions.ArgumentException("The field does not take a value of this type.");
+            }
+
+            _values[field.FieldName] = value;
+        }
+    }
+}
