@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Braletor.Galrovio.Revit.Tests
+namespace Braletor.Galrovio.Revit.UnitTests
 {
     public class LineExtensionsTests
     {

@@ -697,6 +697,7 @@ namespace Braletor.Galrovio.Revit.Extensions
         public static void Offset(this MEPCurve curve, XYZ offsetVector)
         {
             var baseLine = curve.GetBaseCurve<Line>();
+            curve.SetBaseLine(Line.CreateBound(baseLine.GetEndPoint(0) + offsetVector, baseLine.GetEndPoint(1) + offsetVector));
         }
 
         #endregion

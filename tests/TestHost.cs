@@ -1,0 +1,33 @@
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Braletor.Galrovio.Revit.Tests;
+
+namespace Braletor.Galrovio.Revit.UnitTests
+{
+    /// <summary>
+    /// The host's part, one per process as in Revit: one application, whose active document is the
+    /// one a test makes last. The add-in's command runs once first, as Revit would start it, with
+    /// no pick scripted, so the user cancels at once.
+    /// </summary>
+    internal static class TestHost
+    {
+        public static readonly Application App = new Application();
+        public static readonly UIApplication UIApp = new UIApplication(App);
+
+        static TestHost()
+        {
+            NewDocument();
+            var message = string.Empty;
+            new MEPCurveConnectCommandTest().Execute(new ExternalCommandData { Application = UIApp }, ref message, new ElementSet());
+        }
+
+        public static Document NewDocument()
+        {
+            App.Picks.Clear();
+            return new Document(App);
+        }
+
+        public static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+    }
+}
