@@ -10,6 +10,7 @@ using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Revit.Options;
 using Braletor.Galrovio.Revit.SelectionFilters;
 using Braletor.Galrovio.Tools.IoC;
+using Braletor.Galrovio.Tools.IoC.Extensions;
 
 namespace Braletor.Galrovio.Revit.Tests
 {
@@ -25,6 +26,7 @@ namespace Braletor.Galrovio.Revit.Tests
         {
             // The external event lets Connect run again after each pair, so the tool keeps asking
             // for the next pair until the user cancels.
+            Container.Singleton(commandData.Application);
             Event = ExternalEvent.Create(this);
             Connect();
             return Result.Succeeded;

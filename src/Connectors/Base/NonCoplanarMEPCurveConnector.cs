@@ -41,7 +41,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
             // Both feet of the common perpendicular lie on their own runs, so one short segment
             // along that perpendicular meets both runs as a branch.
-            if (context.Line1.ContainsPoint(joint1) && context.Line2.ContainsPoint(joint2))
+            if (context.Line1.ContainsPoint(joint1, true, false) && context.Line2.ContainsPoint(joint2, true, false))
             {
                 // The negative extension shortens the segment by 0.01 at each end, so it stops
                 // short of both run axes instead of touching them.
@@ -55,10 +55,10 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
             // True when exactly one foot lies on its run; when both miss, the branch falls back to
             // Curve1 and the main run to Curve2.
-            var isThinnerInLine1 = context.Line1.ContainsPoint(joint1) ^ context.Line2.ContainsPoint(joint2); //是否是细管在line1上
+            var isThinnerInLine1 = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false); //是否是细管在line1上
 
-            var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1) ? context.Curve1: context.Curve2 : context.Curve2;
-            var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1) ? context.Curve2 : context.Curve1 : context.Curve1;
+            var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1: context.Curve2 : context.Curve2;
+            var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
             var thinnerCurve = isThinnerInLine1 ? branchCurve : context.ThinnerCurve;
             var mainCurveLine = mainCurve.GetBaseCurve<Line>();
             var branchCurveLine = branchCurve.GetBaseCurve<Line>();
@@ -104,7 +104,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
             // Direct connection is refused only when both feet lie on the runs and the pair is not
             // two round profiles with a 90 degree angle.
-            return !context.Line1.ContainsPoint(joint1) || !context.Line2.ContainsPoint(joint2) || context.Curve1.GetShape() == ConnectorProfileType.Round
+            return !context.Line1.ContainsPoint(joint1, true, false) || !context.Line2.ContainsPoint(joint2, true, false) || context.Curve1.GetShape() == ConnectorProfileType.Round
                 && context.Curve2.GetShape() == ConnectorProfileType.Round && context.Options.Angle.IsEqualTo(Math.PI / 2);
         }
 
@@ -118,10 +118,10 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 var commonPerpendicularLine = context.Line1.GetCommonPerpendicularLineWith(context.Line2);
                 var joint1 = commonPerpendicularLine.GetJointWith(context.Line1);
                 var joint2 = commonPerpendicularLine.GetJointWith(context.Line2);
-                var isThinnerInLine1 = context.Line1.ContainsPoint(joint1) ^ context.Line2.ContainsPoint(joint2); //是否是细管在line1上
+                var isThinnerInLine1 = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false); //是否是细管在line1上
 
-                var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1) ? context.Curve1 : context.Curve2 : context.Curve2;
-                var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1) ? context.Curve2 : context.Curve1 : context.Curve1;
+                var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1 : context.Curve2 : context.Curve2;
+                var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
                 var thinnerCurve = isThinnerInLine1 ? branchCurve : context.ThinnerCurve;
 
                 var mainCurveLine = mainCurve.GetBaseCurve<Line>();
