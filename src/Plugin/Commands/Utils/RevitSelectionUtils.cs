@@ -335,6 +335,8 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                 var originalOutline =
                     new Outline(transform.OfPoint(displayOutline.MinimumPoint),
                         transform.OfPoint(displayOutline.MaximumPoint)); //PickBox返回的BoundingBoxXYZ始终是按当前视图的方向设置的, 并非按照Enclosing的"必须完全处于PickPoint框内"的规定
+                pickedElements.AddRange(new FilteredElementCollector(revitLinkInstance.GetLinkDocument()).WherePasses(new BoundingBoxIsInsideFilter(originalOutline))
+                    .Where(element => selectionFilter?.AllowElement(element) ?? true));
             }
             catch (Exception)
             {
