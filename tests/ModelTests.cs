@@ -280,10 +280,20 @@ namespace Braletor.Galrovio.Revit.UnitTests
         [Fact]
         public void Transaction_CommitsOrRollsBackAndRunsInsideTheCallers()
         {
-            Assert.True(_document.Transaction(() => true, new TransactionOptions("t")));
-            Assert.False(_document.Transaction(() => false, new TransactionOptions("t")));
+            var pipe = Pipe.Create(_document, P(0, 0), P(10, 0), 0.5);
+            Pipe made = null;
+            Assert.True(_document.Transaction(() => (made = pipe.Copy()) != null, new TransactionOptions("t")));
+            Assert.True(made.IsValidObject);
+            Assert.False(_document.Transaction(() => (made = pipe.Copy()) == null, new TransactionOptions("t")));
+            Assert.Null(_document.GetElement(made.Id));
             Assert.True(_document.Transaction(() => { }, new TransactionOptions("t")));
-            Assert.Throws<InvalidOperationException>(() => _document.Transaction(() => throw new InvalidOperationException(), new TransactionOptions("t")));
+            Assert.Throws<InvalidOperationException>(() => _document.Transaction(() =>
+            {
+                pipe.BreakAt(P(5, 0), new BreakMEPCurveOptions());
+                throw new InvalidOperationException();
+            }, new TransactionOptions("t")));
+            Assert.Equal(10, pipe.GetLength(), 9);
+            Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(Pipe)).Where(p => p.Id != made.Id && p.Id != pipe.Id));
             Assert.Throws<InvalidOperationException>(() => _document.Transaction<int>(() => throw new InvalidOperationException(), new TransactionOptions("t")));
             Assert.True(_document.Transaction(() => true, new TransactionOptions("none left open")));
             Assert.Equal(7, _document.Transaction(() => 7, new TransactionOptions("t")));
@@ -293,9 +303,14 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.False(_document.Transaction(() => true, null));
             Assert.Equal(3, _document.Transaction(() => _document.SubTransaction(() => 3), null));
             Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => _document.Transaction(() => true, new TransactionOptions("inner")));
-            Assert.Same(_document, _document.SubTransaction(() => { }));
-            Assert.Throws<InvalidOperationException>(() => _document.SubTransaction(() => throw new InvalidOperationException()));
+            Assert.Same(_document, _document.SubTransaction(() => pipe.Offset(P(0, 1))));
+            Assert.Throws<InvalidOperationException>(() => _document.SubTransaction(() =>
+            {
+                pipe.Offset(P(0, 1));
+                throw new InvalidOperationException();
+            }));
             outer.Commit();
+            Assert.True(pipe.GetEndPoint(0).IsAlmostEqualTo(P(0, 1)));
             Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => _document.SubTransaction(() => { }));
         }
 

@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
 
     /// <summary>
     /// The model: elements by id. A new document has a level at elevation 0, an active 3D view, a
-    /// solid fill pattern and a text type; each kind of curve type is made at its first use.
+    /// solid fill pattern and a text type; each kind of curve type is made at its first use. While
+    /// a transaction is open, each change records how to undo it, for a roll back.
     /// </summary>
     public class Document
     {
@@ -48,12 +49,37 @@ namespace Autodesk.Revit.DB
         internal Transaction OpenTransaction { get; set; }
         internal List<Tuple<ElementId, ElementId>> Joins { get; } = new List<Tuple<ElementId, ElementId>>();
         internal IEnumerable<Element> Elements => _elements.Values.ToList();
+        internal bool Undoing { get; set; }
+
+        /// <summary>Notes how to undo a change made in the open transaction.</summary>
+        internal void Record(Action undo)
+        {
+            if (OpenTransaction != null && !Undoing)
+            {
+                OpenTransaction.Log.Add(undo);
+            }
+        }
 
         internal void Add(Element element)
         {
             element.Id = new ElementId(_nextId++);
             element.UniqueId = Guid.NewGuid().ToString();
             _elements[element.Id.IntegerValue] = element;
+            Record(() =>
+            {
+                _elements.Remove(element.Id.IntegerValue);
+                element.IsValidObject = false;
+            });
+        }
+
+        internal void RecordJoins()
+        {
+            var joins = Joins.ToList();
+            Record(() =>
+            {
+                Joins.Clear();
+                Joins.AddRange(joins);
+            });
         }
 
         internal Category Category(BuiltInCategory category)
@@ -70,7 +96,7 @@ namespace Autodesk.Revit.DB
         internal T CurveType<T>(Func<Document, T> make, object variant = null) where T : MEPCurveType
         {
             var key = typeof(T).Name + variant;
-            if (!_curveTypes.TryGetValue(key, out var type))
+            if (!_curveTypes.TryGetValue(key, out var type) || !type.IsValidObject)
             {
                 _curveTypes[key] = type = make(this);
             }
@@ -89,7 +115,13 @@ namespace Autodesk.Revit.DB
             element.Deleting();
             element.IsValidObject = false;
             _elements.Remove(id.IntegerValue);
+            RecordJoins();
             Joins.RemoveAll(j => j.Item1 == id || j.Item2 == id);
+            Record(() =>
+            {
+                _elements[id.IntegerValue] = element;
+                element.IsValidObject = true;
+            });
             return new List<ElementId> { id };
         }
 
@@ -179,7 +211,7 @@ namespace Autodesk.Revit.DB
 
     /// <summary>
     /// One open transaction a document at a time; at commit the failures preprocessor may roll it
-    /// back.
+    /// back. A roll back undoes its changes, the last first.
     /// </summary>
     public class Transaction : IDisposable
     {
@@ -194,6 +226,8 @@ namespace Autodesk.Revit.DB
         }
 
         public string Name { get; }
+
+        internal List<Action> Log { get; } = new List<Action>();
 
         public TransactionStatus Start()
         {
@@ -243,16 +277,34 @@ namespace Autodesk.Revit.DB
 
         private TransactionStatus End(TransactionStatus status)
         {
+            if (status == TransactionStatus.RolledBack)
+            {
+                Undo(_document, Log, 0);
+            }
+
             _document.OpenTransaction = null;
             return _status = status;
         }
+
+        internal static void Undo(Document document, List<Action> log, int from)
+        {
+            document.Undoing = true;
+            for (var i = log.Count - 1; i >= from; i--)
+            {
+                log[i]();
+            }
+
+            log.RemoveRange(from, log.Count - from);
+            document.Undoing = false;
+        }
     }
 
-    /// <summary>A sub-transaction needs an open transaction on its document.</summary>
+    /// <summary>A sub-transaction needs an open transaction on its document; its roll back undoes its own changes.</summary>
     public class SubTransaction : IDisposable
     {
         private readonly Document _document;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
+        private int _mark;
 
         public SubTransaction(Document document) => _document = document;
 
@@ -263,11 +315,18 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.InvalidOperationException("The document has no open transaction.");
             }
 
+            _mark = _document.OpenTransaction.Log.Count;
             return _status = TransactionStatus.Started;
         }
 
         public TransactionStatus Commit() => _status = Ended(TransactionStatus.Committed);
-        public TransactionStatus RollBack() => _status = Ended(TransactionStatus.RolledBack);
+
+        public TransactionStatus RollBack()
+        {
+            _status = Ended(TransactionStatus.RolledBack);
+            Transaction.Undo(_document, _document.OpenTransaction.Log, _mark);
+            return _status;
+        }
         public TransactionStatus GetStatus() => _status;
         public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
 

@@ -106,11 +106,14 @@ namespace Autodesk.Revit.DB
         private object _value;
 
         /// <summary>A parameter with no value yet.</summary>
-        public Parameter(string name, StorageType storageType)
+        internal Parameter(Document document, string name, StorageType storageType)
         {
+            Document = document;
             Name = name;
             StorageType = storageType;
         }
+
+        internal Document Document { get; }
 
         public string Name { get; }
         public StorageType StorageType { get; }
@@ -134,6 +137,8 @@ namespace Autodesk.Revit.DB
                 return false;
             }
 
+            var old = _value;
+            Document.Record(() => _value = old);
             _value = value;
             return true;
         }
@@ -158,14 +163,24 @@ namespace Autodesk.Revit.DB
     /// <summary>A curve location; reading gives a copy, and setting moves the end connectors with it.</summary>
     public class LocationCurve : Location
     {
+        private readonly Document _document;
         private Curve _curve;
 
-        internal LocationCurve(Curve curve) => _curve = curve.Copy();
+        internal LocationCurve(Document document, Curve curve)
+        {
+            _document = document;
+            _curve = curve.Copy();
+        }
 
         public Curve Curve
         {
             get => _curve.Copy();
-            set => _curve = value.Copy();
+            set
+            {
+                var old = _curve;
+                _document.Record(() => _curve = old);
+                _curve = value.Copy();
+            }
         }
 
         internal Curve Raw => _curve;
@@ -212,14 +227,14 @@ namespace Autodesk.Revit.DB
         /// <summary>Gives the element a built-in parameter of the given storage type.</summary>
         public Parameter AddParameter(BuiltInParameter parameterId, StorageType storageType, string name = null)
         {
-            var parameter = new Parameter(name ?? parameterId.ToString(), storageType);
+            var parameter = new Parameter(Document, name ?? parameterId.ToString(), storageType);
             _builtInParameters[parameterId] = parameter;
             _parameters[parameter.Name] = parameter;
             return parameter;
         }
 
         /// <summary>Gives the element a parameter that is found by its name only.</summary>
-        public Parameter AddParameter(string name, StorageType storageType) => _parameters[name] = new Parameter(name, storageType);
+        public Parameter AddParameter(string name, StorageType storageType) => _parameters[name] = new Parameter(Document, name, storageType);
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _builtInParameters.TryGetValue(parameterId, out var p) ? p : null;
 
@@ -241,13 +256,22 @@ namespace Autodesk.Revit.DB
 
         public void SetEntity(Entity entity)
         {
-            _entities[entity.Schema.GUID] = new Entity(entity);
+            var guid = entity.Schema.GUID;
+            var had = _entities.TryGetValue(guid, out var old);
+            Document.Record(() =>
+            {
+                if (had) _entities[guid] = old;
+                else _entities.Remove(guid);
+            });
+            _entities[guid] = new Entity(entity);
         }
 
         internal virtual void Moved(Transform transform)
         {
             if (Box != null)
             {
+                var old = Box;
+                Document.Record(() => Box = old);
                 Box = new BoundingBoxXYZ { Min = transform.OfPoint(Box.Min), Max = transform.OfPoint(Box.Max) };
             }
         }

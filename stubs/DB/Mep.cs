@@ -124,6 +124,7 @@ namespace Autodesk.Revit.DB
             _frame = frame;
             _curve = type == ConnectorType.End ? owner as MEPCurve : null;
             manager.Items.Add(this);
+            owner.Document.Record(() => manager.Items.Remove(this));
         }
 
         public int Id { get; }
@@ -140,19 +141,26 @@ namespace Autodesk.Revit.DB
         public double Radius
         {
             get => _curve != null ? _curve.Diameter / 2 : _radius;
-            set => _radius = value;
+            set => Size(value, _width, _height);
         }
 
         public double Width
         {
             get => _curve?.Width ?? _width;
-            set => _width = value;
+            set => Size(_radius, value, _height);
         }
 
         public double Height
         {
             get => _curve?.Height ?? _height;
-            set => _height = value;
+            set => Size(_radius, _width, value);
+        }
+
+        private void Size(double radius, double width, double height)
+        {
+            var old = new[] { _radius, _width, _height };
+            Owner.Document.Record(() => (_radius, _width, _height) = (old[0], old[1], old[2]));
+            (_radius, _width, _height) = (radius, width, height);
         }
 
         public bool IsConnectedTo(Connector other) => _refs.Contains(other);
@@ -168,6 +176,7 @@ namespace Autodesk.Revit.DB
             {
                 _refs.Add(other);
                 other._refs.Add(this);
+                Owner.Document.Record(() => DisconnectFrom(other));
             }
         }
 
@@ -180,16 +189,12 @@ namespace Autodesk.Revit.DB
 
             _refs.Remove(other);
             other._refs.Remove(this);
+            Owner.Document.Record(() => ConnectTo(other));
         }
 
         internal void DisconnectAll() => _refs.ToList().ForEach(DisconnectFrom);
 
-        internal void CopySize(Connector source)
-        {
-            _radius = source.Radius;
-            _width = source.Width;
-            _height = source.Height;
-        }
+        internal void CopySize(Connector source) => Size(source.Radius, source.Width, source.Height);
 
         /// <summary>A frame at the point whose BasisZ is the given direction.</summary>
         internal static Transform Frame(XYZ origin, XYZ direction)
@@ -277,7 +282,7 @@ namespace Autodesk.Revit.DB
         {
             TypeId = type.Id;
             LevelId = document.DefaultLevel.Id;
-            Location = new LocationCurve(curve);
+            Location = new LocationCurve(document, curve);
             Diameter = diameter;
             Width = width;
             Height = height;
@@ -388,7 +393,12 @@ namespace Autodesk.Revit.DB
         public string FamilyName => Family.Name;
         public bool IsActive { get; private set; }
 
-        public void Activate() => IsActive = true;
+        public void Activate()
+        {
+            var was = IsActive;
+            Document.Record(() => IsActive = was);
+            IsActive = true;
+        }
 
         public void AddConnector(XYZ origin, XYZ direction, Domain domain, ConnectorProfileType shape)
         {
@@ -400,7 +410,18 @@ namespace Autodesk.Revit.DB
     {
         internal Instance(Document document, BuiltInCategory category) : base(document, category) { }
 
-        internal Transform Placement { get; set; } = Transform.Identity;
+        private Transform _placement = Transform.Identity;
+
+        internal Transform Placement
+        {
+            get => _placement;
+            set
+            {
+                var old = _placement;
+                Document.Record(() => _placement = old);
+                _placement = value;
+            }
+        }
 
         public Transform GetTransform() => new Transform(Placement);
 
@@ -419,7 +440,7 @@ namespace Autodesk.Revit.DB
             Placement = Transform.CreateTranslation(point);
             if (curve != null)
             {
-                Location = new LocationCurve(curve);
+                Location = new LocationCurve(document, curve);
             }
             else
             {

@@ -62,8 +62,16 @@ namespace Autodesk.Revit.DB
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var settings) ? new OverrideGraphicSettings(settings) : new OverrideGraphicSettings();
 
-        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings) =>
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
+        {
+            var had = _overrides.TryGetValue(elementId, out var old);
+            Document.Record(() =>
+            {
+                if (had) _overrides[elementId] = old;
+                else _overrides.Remove(elementId);
+            });
             _overrides[elementId] = new OverrideGraphicSettings(overrideGraphicSettings);
+        }
     }
 
     public class View3D : View
@@ -184,12 +192,15 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.ArgumentException("The elements are not intersecting.");
             }
 
+            document.RecordJoins();
             document.Joins.Add(Tuple.Create(firstElement.Id, secondElement.Id));
         }
 
         public static void UnjoinGeometry(Document document, Element firstElement, Element secondElement)
         {
-            document.Joins.Remove(Join(document, firstElement, secondElement));
+            var join = Join(document, firstElement, secondElement);
+            document.RecordJoins();
+            document.Joins.Remove(join);
         }
 
         public static bool AreElementsJoined(Document document, Element firstElement, Element secondElement) =>
@@ -205,6 +216,7 @@ namespace Autodesk.Revit.DB
         public static void SwitchJoinOrder(Document document, Element firstElement, Element secondElement)
         {
             var join = Join(document, firstElement, secondElement);
+            document.RecordJoins();
             document.Joins[document.Joins.IndexOf(join)] = Tuple.Create(join.Item2, join.Item1);
         }
 
