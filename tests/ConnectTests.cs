@@ -264,28 +264,15 @@ namespace Braletor.Galrovio.Revit.UnitTests
     {
         private readonly Document _document = NewDocument();
 
-        private string Run()
+        /// <summary>Starts the command as Revit does, runs the events it raises, and gives what it printed.</summary>
+        private static string Run() => Output(() =>
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
+            var message = string.Empty;
+            Assert.Equal(Result.Succeeded, ((IExternalCommand)new MEPCurveConnectCommandTest()).Execute(new ExternalCommandData { Application = UIApp }, ref message, new ElementSet()));
+            while (ExternalEvent.RunPending(UIApp) > 0)
             {
-                var message = string.Empty;
-                Assert.Equal(Result.Succeeded, ((IExternalCommand)new MEPCurveConnectCommandTest()).Execute(new ExternalCommandData { Application = UIApp }, ref message, new ElementSet()));
-                while (ExternalEvent.RunPending(UIApp) > 0)
-                {
-                }
             }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            return output.ToString();
-        }
-
-        private void Pick(params Element[] elements) => elements.ToList().ForEach(e => App.Picks.Enqueue(ScriptedPick.Click(e.Id)));
+        });
 
         [Fact]
         public void Command_ConnectsEachPickedPairUntilTheUserCancels()

@@ -45,19 +45,9 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.False(new FileInfo(path).IsReadOnly);
             Assert.Equal(2, new FilteredElementCollector(document).OfClass(typeof(Pipe)).Count());
 
-            var error = new StringWriter();
-            var console = Console.Error;
-            Console.SetError(error);
-            try
-            {
-                Assert.Null(App.OpenRevitDocument(Path.Combine(_folder, "missing.txt")));
-            }
-            finally
-            {
-                Console.SetError(console);
-            }
-
-            Assert.Contains("missing.txt", error.ToString());
+            Document missing = null;
+            Assert.Contains("missing.txt", Output(() => missing = App.OpenRevitDocument(Path.Combine(_folder, "missing.txt")), true));
+            Assert.Null(missing);
         }
 
         [Fact]

@@ -36,8 +36,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             _tray = CableTray.Create(_document, P(0, 9), P(8, 9), 1, 0.5);
         }
 
-        private static void Pick(params Element[] elements) => elements.ToList().ForEach(e => App.Picks.Enqueue(ScriptedPick.Click(e.Id)));
-
         [Fact]
         public void SelectElement_TakesTheFirstPickTheFilterAllowsAndCancelsWithNoneLeft()
         {
@@ -121,8 +119,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             _duct = Duct.Create(_document, P(0, 5), P(8, 5), ConnectorProfileType.Round, 1, 0);
             _document.ActiveView.SetElementOverrides(_duct.Id, new OverrideGraphicSettings().SetSurfaceTransparency(20));
         }
-
-        private static void Pick(params Element[] elements) => elements.ToList().ForEach(e => App.Picks.Enqueue(ScriptedPick.Click(e.Id)));
 
         /// <summary>A filter that allows pipes and notes the duct's overrides while the user picks.</summary>
         private ISelectionFilter Watching(List<OverrideGraphicSettings> seen) =>
@@ -290,19 +286,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.False(dialog.ShowCancelButton);
             Assert.Equal("关闭", dialog.ConfirmButtonText);
 
-            var output = new System.IO.StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Assert.True(handler.Handle(new InvalidOperationException("No elbow")));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            Assert.Contains("没有设置默认弯头", output.ToString());
+            Assert.Contains("没有设置默认弯头", Output(() => Assert.True(handler.Handle(new InvalidOperationException("No elbow")))));
         }
 
         private class Views : IViewService

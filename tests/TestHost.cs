@@ -1,6 +1,10 @@
+using System;
+using System.IO;
+using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
 using Braletor.Galrovio.Revit.Tests;
 
 namespace Braletor.Galrovio.Revit.UnitTests
@@ -29,5 +33,28 @@ namespace Braletor.Galrovio.Revit.UnitTests
         }
 
         public static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        /// <summary>The user is going to click these elements, in order.</summary>
+        public static void Pick(params Element[] elements) => elements.ToList().ForEach(e => App.Picks.Enqueue(ScriptedPick.Click(e.Id)));
+
+        /// <summary>What the action writes to the standard output, or to the error stream.</summary>
+        public static string Output(Action action, bool error = false)
+        {
+            var output = new StringWriter();
+            var previous = error ? Console.Error : Console.Out;
+            if (error) Console.SetError(output);
+            else Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                if (error) Console.SetError(previous);
+                else Console.SetOut(previous);
+            }
+
+            return output.ToString();
+        }
     }
 }
