@@ -33,7 +33,7 @@ namespace Autodesk.Revit.ApplicationServices
         public Document OpenDocumentFile(ModelPath modelPath, OpenOptions openOptions)
         {
             var lines = File.ReadAllLines(modelPath.Path);
-            var document = new Document(this, modelPath.Path);
+            var document = new Document(this);
             var curves = new List<MEPCurve>();
             foreach (var raw in lines.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
             {

@@ -14,14 +14,11 @@ namespace Autodesk.Revit.DB
     public class IntersectionResult
     {
         public XYZ XYZPoint { get; internal set; }
-        public double Parameter { get; internal set; }
-        public double Distance { get; internal set; }
     }
 
     public class IntersectionResultArray : IEnumerable
     {
         private readonly List<IntersectionResult> _items = new List<IntersectionResult>();
-        public int Size => _items.Count;
         public IntersectionResult get_Item(int index) => _items[index];
         internal void Append(IntersectionResult item) => _items.Add(item);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
@@ -80,7 +77,7 @@ namespace Autodesk.Revit.DB
 
         public abstract Curve CreateReversed();
 
-        public abstract Curve CreateTransformed(Transform transform);
+        internal abstract Curve CreateTransformed(Transform transform);
 
         public virtual SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
         {
@@ -132,7 +129,7 @@ namespace Autodesk.Revit.DB
 
         public override Curve CreateReversed() => IsBound ? CreateBound(GetEndPoint(1), GetEndPoint(0)) : CreateUnbound(Origin, -Direction);
 
-        public override Curve CreateTransformed(Transform transform) => IsBound
+        internal override Curve CreateTransformed(Transform transform) => IsBound
             ? CreateBound(transform.OfPoint(GetEndPoint(0)), transform.OfPoint(GetEndPoint(1)))
             : CreateUnbound(transform.OfPoint(Origin), transform.OfVector(Direction));
 
@@ -176,7 +173,7 @@ namespace Autodesk.Revit.DB
             }
 
             resultArray = new IntersectionResultArray();
-            resultArray.Append(new IntersectionResult { XYZPoint = point, Parameter = t });
+            resultArray.Append(new IntersectionResult { XYZPoint = point });
             return SetComparisonResult.Overlap;
         }
 
@@ -189,8 +186,7 @@ namespace Autodesk.Revit.DB
                 t = Math.Max(Start, Math.Min(End, t));
             }
 
-            var projected = PointAt(t);
-            return new IntersectionResult { XYZPoint = projected, Parameter = t, Distance = projected.DistanceTo(point) };
+            return new IntersectionResult { XYZPoint = PointAt(t) };
         }
     }
 
@@ -208,7 +204,6 @@ namespace Autodesk.Revit.DB
         public double Radius { get; }
         public XYZ XDirection { get; }
         public XYZ YDirection { get; }
-        public XYZ Normal => XDirection.CrossProduct(YDirection);
 
         public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
         {
@@ -228,7 +223,7 @@ namespace Autodesk.Revit.DB
 
         public override Curve CreateReversed() => new Arc(Center, Radius, XDirection, -YDirection) { Start = -End, End = -Start };
 
-        public override Curve CreateTransformed(Transform transform) =>
+        internal override Curve CreateTransformed(Transform transform) =>
             new Arc(transform.OfPoint(Center), Radius, transform.OfVector(XDirection), transform.OfVector(YDirection)) { Start = Start, End = End, IsBound = IsBound };
 
         public override IntersectionResult Project(XYZ point)
@@ -241,8 +236,7 @@ namespace Autodesk.Revit.DB
                 t = PointAt(Start).DistanceTo(point) <= PointAt(End).DistanceTo(point) ? Start : End;
             }
 
-            var projected = PointAt(t);
-            return new IntersectionResult { XYZPoint = projected, Parameter = t, Distance = projected.DistanceTo(point) };
+            return new IntersectionResult { XYZPoint = PointAt(t) };
         }
     }
 
@@ -329,15 +323,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public Transform Multiply(Transform right) => new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
-
-        public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
+        internal Transform Multiply(Transform right) => new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
 
         public static Transform CreateTranslation(XYZ vector) => new Transform(vector, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
 
         /// <summary>Turns counterclockwise about the axis, seen from its tip.</summary>
-        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
-
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
         {
             var k = axis.Normalize();

@@ -26,10 +26,9 @@ namespace Autodesk.Revit.DB
         private readonly TextNoteType _defaultTextNoteType;
         private int _nextId = 1000;
 
-        public Document(Application application = null, string pathName = "")
+        public Document(Application application = null)
         {
             Application = application;
-            PathName = pathName;
             Create = new Creation.Document(this);
             DefaultLevel = Level.Create(this, 0);
             ActiveView = new View3D(this) { Name = "{3D}" };
@@ -41,7 +40,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Application Application { get; }
-        public string PathName { get; }
         public Creation.Document Create { get; }
         public View ActiveView { get; set; }
         public bool IsValidObject => true;
@@ -186,11 +184,6 @@ namespace Autodesk.Revit.DB
 
     public class FailuresAccessor
     {
-        private readonly Document _document;
-
-        internal FailuresAccessor(Document document) => _document = document;
-
-        public Document GetDocument() => _document;
     }
 
     public interface IFailuresPreprocessor
@@ -243,7 +236,7 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit()
         {
             EnsureStarted();
-            var result = _options.Preprocessor?.PreprocessFailures(new FailuresAccessor(_document)) ?? FailureProcessingResult.Continue;
+            var result = _options.Preprocessor?.PreprocessFailures(new FailuresAccessor()) ?? FailureProcessingResult.Continue;
             return End(result == FailureProcessingResult.ProceedWithRollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed);
         }
 

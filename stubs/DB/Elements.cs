@@ -50,13 +50,11 @@ namespace Autodesk.Revit.DB
         OST_ConduitFitting = -2008128,
     }
 
-    public class ElementId : IComparable<ElementId>
+    public class ElementId
     {
         public ElementId(int id) => IntegerValue = id;
 
         public ElementId(BuiltInCategory category) : this((int)category) { }
-
-        public ElementId(BuiltInParameter parameter) : this((int)parameter) { }
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
@@ -65,8 +63,6 @@ namespace Autodesk.Revit.DB
         public override bool Equals(object obj) => obj is ElementId other && other.IntegerValue == IntegerValue;
 
         public override int GetHashCode() => IntegerValue;
-
-        public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
 
         public static bool operator ==(ElementId a, ElementId b) => ReferenceEquals(a, b) || (!(a is null) && a.Equals(b));
 
@@ -78,7 +74,6 @@ namespace Autodesk.Revit.DB
     public class ElementSet : IEnumerable
     {
         private readonly List<Element> _items = new List<Element>();
-        public void Insert(Element element) => _items.Add(element);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 

@@ -27,7 +27,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Schema(SchemaBuilder builder)
         {
             GUID = builder.Guid;
-            SchemaName = builder.Name;
             VendorId = builder.VendorId;
             ReadAccessLevel = builder.ReadAccessLevel;
             WriteAccessLevel = builder.WriteAccessLevel;
@@ -35,7 +34,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
 
         public Guid GUID { get; }
-        public string SchemaName { get; }
         public string VendorId { get; }
         public AccessLevel ReadAccessLevel { get; }
         public AccessLevel WriteAccessLevel { get; }

@@ -31,23 +31,16 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<RoutingCondition> _conditions = new List<RoutingCondition>();
 
-        public RoutingConditions(RoutingPreferenceErrorLevel errorLevel) => PreferenceRuleErrorLevel = errorLevel;
-
-        public RoutingPreferenceErrorLevel PreferenceRuleErrorLevel { get; }
+        public RoutingConditions(RoutingPreferenceErrorLevel errorLevel) { }
 
         public void AppendCondition(RoutingCondition condition) => _conditions.Add(condition);
     }
 
     public class RoutingPreferenceRule
     {
-        public RoutingPreferenceRule(ElementId mepPartId, string description)
-        {
-            MEPPartId = mepPartId;
-            Description = description;
-        }
+        public RoutingPreferenceRule(ElementId mepPartId, string description) => MEPPartId = mepPartId;
 
         public ElementId MEPPartId { get; }
-        public string Description { get; }
     }
 
     /// <summary>The fittings a curve type prefers, by group, first rule first.</summary>
@@ -77,8 +70,6 @@ namespace Autodesk.Revit.DB
 
         internal ConnectorSet(IEnumerable<Connector> items) => _items = items.ToList();
 
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -163,8 +154,6 @@ namespace Autodesk.Revit.DB
             (_radius, _width, _height) = (radius, width, height);
         }
 
-        public bool IsConnectedTo(Connector other) => _refs.Contains(other);
-
         public void ConnectTo(Connector other)
         {
             if (!Owner.IsValidObject || !other.Owner.IsValidObject || other == this)
@@ -216,12 +205,10 @@ namespace Autodesk.Revit.DB
         public MEPSize(double nominalDiameter, double innerDiameter, double outerDiameter, bool usedInSizeLists, bool usedInSizing)
         {
             NominalDiameter = nominalDiameter;
-            InnerDiameter = innerDiameter;
             OuterDiameter = outerDiameter;
         }
 
         public double NominalDiameter { get; }
-        public double InnerDiameter { get; }
         public double OuterDiameter { get; }
     }
 
@@ -423,9 +410,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public Transform GetTransform() => new Transform(Placement);
-
-        public virtual Transform GetTotalTransform() => GetTransform();
+        public Transform GetTotalTransform() => new Transform(Placement);
     }
 
     /// <summary>A placed family type: its connectors follow where it stands and how it is turned.</summary>

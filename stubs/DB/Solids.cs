@@ -79,21 +79,18 @@ namespace Autodesk.Revit.DB
     public class EdgeArray : IEnumerable
     {
         internal readonly List<Edge> Items = new List<Edge>();
-        public int Size => Items.Count;
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
     public class EdgeArrayArray : IEnumerable
     {
         internal readonly List<EdgeArray> Items = new List<EdgeArray>();
-        public int Size => Items.Count;
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
     public class FaceArray : IEnumerable
     {
         internal readonly List<Face> Items = new List<Face>();
-        public int Size => Items.Count;
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
@@ -128,8 +125,6 @@ namespace Autodesk.Revit.DB
 
         public XYZ FaceNormal { get; }
         public XYZ Origin { get; }
-        public XYZ XVector => _side1.Normalize();
-        public XYZ YVector => _side2.Normalize();
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
@@ -151,7 +146,7 @@ namespace Autodesk.Revit.DB
             }
 
             results = new IntersectionResultArray();
-            results.Append(new IntersectionResult { XYZPoint = point, Parameter = t });
+            results.Append(new IntersectionResult { XYZPoint = point });
             return SetComparisonResult.Overlap;
         }
     }
@@ -170,11 +165,8 @@ namespace Autodesk.Revit.DB
             Faces.Items.Add(new PlanarFace(min + dy, dz, dx));
             Faces.Items.Add(new PlanarFace(min, dz, dy));
             Faces.Items.Add(new PlanarFace(min + dx, dy, dz));
-            Volume = dx.X * dy.Y * dz.Z;
         }
 
         public FaceArray Faces { get; } = new FaceArray();
-
-        public double Volume { get; }
     }
 }

@@ -267,12 +267,10 @@ namespace Autodesk.Revit.DB
         private TextNote(Document document) : base(document, BuiltInCategory.OST_TextNotes) { }
 
         public string Text { get; private set; }
-        public XYZ Coord { get; private set; }
-        public ElementId OwnerViewId { get; private set; }
 
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {
-            return new TextNote(document) { Text = text, Coord = position, OwnerViewId = viewId, TypeId = options.TypeId };
+            return new TextNote(document) { Text = text, TypeId = options.TypeId };
         }
     }
 

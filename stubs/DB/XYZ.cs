@@ -36,12 +36,10 @@ namespace Autodesk.Revit.DB
         public XYZ Add(XYZ source) => this + source;
         public XYZ Subtract(XYZ source) => this - source;
         public XYZ Multiply(double value) => this * value;
-        public XYZ Divide(double value) => this / value;
         public XYZ Negate() => -this;
 
         public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
         public bool IsZeroLength() => GetLength() <= Tolerance;
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1) <= Tolerance;
 
         /// <summary>The unit vector; a zero vector stays zero.</summary>
         public XYZ Normalize()

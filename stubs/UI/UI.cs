@@ -49,13 +49,12 @@ namespace Autodesk.Revit.UI
 
         private ExternalEvent(IExternalEventHandler handler) => _handler = handler;
 
-        public bool IsPending => Pending.Contains(this);
 
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
 
         public ExternalEventRequest Raise()
         {
-            if (!IsPending)
+            if (!Pending.Contains(this))
             {
                 Pending.Add(this);
             }
@@ -110,9 +109,7 @@ namespace Autodesk.Revit.UI
 
         public ElementId ViewId { get; }
         public bool IsValidObject => true;
-        public Rectangle WindowRectangle { get; set; } = new Rectangle(100, 100, 1100, 800);
-
-        public Rectangle GetWindowRectangle() => WindowRectangle;
+        public Rectangle GetWindowRectangle() => new Rectangle(100, 100, 1100, 800);
     }
 
     public class UIDocument
