@@ -94,6 +94,27 @@ namespace Braletor.Galrovio.Revit.UnitTests
         }
 
         [Fact]
+        public void Tee_ThePreferredTeeWithItsRunConnectorsFirstAndThirdSizedToTheLargestPipe()
+        {
+            var main = Pipe.Create(_document, P(0, 0), P(10, 0), 0.5);
+            var branch = Pipe.Create(_document, P(5, 2), P(5, 8), 0.25);
+            var tee = new Family(_document, "Tee - outlet second", BuiltInCategory.OST_PipeFitting).AddSymbol("Standard");
+            tee.Activate();
+            foreach (var direction in new[] { -XYZ.BasisX, XYZ.BasisY, XYZ.BasisX })
+            {
+                tee.AddConnector(direction * 0.5, direction, Domain.DomainPiping, ConnectorProfileType.Round);
+            }
+
+            ((PipeType)_document.GetElement(main.GetTypeId())).RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Junctions, new RoutingPreferenceRule(tee.Id, "first"));
+            Connect(main, branch);
+            var fitting = Assert.Single(Fittings());
+            Assert.Same(tee, fitting.Symbol);
+            Assert.Equal(3, Joined(fitting).Distinct().Count(id => id != null));
+            Assert.Equal(branch.Id, fitting.GetConnectors().ElementAt(1).GetConnectedCurve().Id);
+            Assert.All(fitting.GetConnectors(), c => Assert.Equal(0.25, c.Radius));
+        }
+
+        [Fact]
         public void Tee_AJunctionWithTwoConnectorsGivesATakeoff()
         {
             var main = Pipe.Create(_document, P(0, 0), P(10, 0), 0.5);
