@@ -113,21 +113,18 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
         public StorageType StorageType { get; }
         public bool HasValue => _value != null;
-        public bool IsReadOnly { get; set; }
 
         public double AsDouble() => _value is double d ? d : 0;
         public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
-        public string AsString() => _value as string;
 
         public bool Set(double value) => Store(StorageType.Double, value);
         public bool Set(ElementId value) => Store(StorageType.ElementId, value);
-        public bool Set(string value) => Store(StorageType.String, value);
 
         internal void CopyFrom(Parameter source) => _value = source._value;
 
         private bool Store(StorageType storageType, object value)
         {
-            if (IsReadOnly || storageType != StorageType)
+            if (storageType != StorageType)
             {
                 return false;
             }
