@@ -234,26 +234,27 @@ namespace Braletor.Galrovio.Revit.UnitTests
         }
 
         [Fact]
-        public void GetConnectedCurveGraph_ARingTagsItsNodesAndTheContext()
+        public void ALoopThroughTheStartIsWalkedOnceAndItsCurvesCarryARing()
         {
+            // A, B, C, D round a square; a cross at the origin joins D, A, a tail R and a stub S.
             var square = new[] { P(0, 0), P(10, 0), P(10, 10), P(0, 10) };
-            var pipes = Enumerable.Range(0, 4).Select(i => Pipe.Create(_document, square[i], square[(i + 1) % 4], 0.5)).ToList();
+            var ducts = Enumerable.Range(0, 4).Select(i => Duct.Create(_document, square[i], square[(i + 1) % 4], ConnectorProfileType.Round, 1, 1)).ToList();
             for (var i = 1; i < 4; i++)
             {
-                Join(pipes[i - 1], pipes[i], square[i]);
+                Join(ducts[i - 1], ducts[i], square[i]);
             }
 
-            var root = Pipe.Create(_document, P(-10, 0), P(-1, 0), 0.5);
-            var tee = _document.Create.NewFamilyInstance(P(0, 0), ((PipeType)_document.GetElement(root.GetTypeId())).Tee, StructuralType.NonStructural);
-            var teeConnectors = tee.GetPhysicalConnectors().ToList();
-            pipes[0].GetConnectorNearestToPoint(P(0, 0)).ConnectTo(teeConnectors[0]);
-            pipes[3].GetConnectorNearestToPoint(P(0, 0)).ConnectTo(teeConnectors[1]);
-            root.GetConnectorNearestToPoint(P(0, 0)).ConnectTo(teeConnectors[2]);
+            var tail = Duct.Create(_document, P(-5, 0), P(0, 0), ConnectorProfileType.Round, 1, 1);
+            var stub = Duct.Create(_document, P(0, -5), P(0, 0), ConnectorProfileType.Round, 1, 1);
+            _document.Create.NewCrossFitting(ducts[3].GetConnectorNearestToPoint(P(0, 0)), ducts[0].GetConnectorNearestToPoint(P(0, 0)),
+                tail.GetConnectorNearestToPoint(P(0, 0)), stub.GetConnectorNearestToPoint(P(0, 0)));
+            var recursive = new SearchConnectedMEPCurveOptions<Duct> { Recursive = true };
+            IEnumerable<int> Ids(IEnumerable<Duct> found) => found.Select(d => d.Id.IntegerValue).OrderBy(id => id);
 
-            var graph = root.GetConnectedCurveGraph(new SearchConnectedMEPCurveOptions<Pipe> { Recursive = true });
-            Assert.NotEmpty(graph.Context.Rings);
-            Assert.All(pipes, pipe => Assert.Contains(graph.Context.AllNodes, n => n.Curve.Id == pipe.Id && n.Rings.Any()));
-            Assert.Equal(4, root.GetConnectedCurves(new SearchConnectedMEPCurveOptions<Pipe> { Recursive = true }).Count(p => p.Id != root.Id));
+            Assert.Equal(Ids(ducts.Skip(1).Concat(new[] { tail, stub })), Ids(ducts[0].GetConnectedCurves(recursive)));
+            Assert.Equal(Ids(ducts.Concat(new[] { stub })), Ids(tail.GetConnectedCurves(P(0, 0), recursive)));
+            var graph = ducts[0].GetConnectedCurveGraph(recursive);
+            Assert.All(ducts.Concat(new[] { tail, stub }), duct => Assert.Equal(ducts.Contains(duct), graph.Context.AllNodes.Any(n => n.Curve.Id == duct.Id && n.Rings.Any())));
         }
 
         [Fact]

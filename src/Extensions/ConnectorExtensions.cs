@@ -115,7 +115,8 @@ namespace Braletor.Galrovio.Revit.Extensions
                         context.MakeRing(connectedCurve);
                     }
 
-                    if (!context.History.ContainsKey(connectedCurve.Id))
+                    // The root counts as visited, so it is walked once and never collected.
+                    if (connectedCurve.Id != context.RootNode.Curve.Id && !context.History.ContainsKey(connectedCurve.Id))
                     {
                         context.History.Add(connectedCurve.Id, connectedCurve);
                         if (options.Recursive)

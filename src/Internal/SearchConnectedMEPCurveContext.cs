@@ -67,7 +67,6 @@ namespace Braletor.Galrovio.Revit.Internal
                                     .Select(e => e.Id.IntegerValue)
                                     .ToArray();
 
-            // ToDictionary throws if the same curve id appears twice on the route.
             var elementIds = Route
                              .ToArray()
                              .SkipWhile(e => e.Id == curve.Id)
