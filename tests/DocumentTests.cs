@@ -175,7 +175,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var pipe = Pipe.Create(_document, P(0, 0), P(8, 0), 0.5);
             Assert.Null(pipe.ReadData<PipeNote, string>("Note"));
             Assert.True(pipe.WriteData<PipeNote, string>("Note", "check the slope"));
-            Assert.True(pipe.WriteData<PipeNote, string>("Owner", "hvac"));
+            Assert.True(_document.Transaction(() => pipe.WriteData<PipeNote, string>("Owner", "hvac", false), new TransactionOptions("outer")));
             Assert.Equal("check the slope", pipe.ReadData<PipeNote, string>("Note"));
             Assert.Equal("hvac", pipe.ReadData<PipeNote, string>("Owner"));
             var schema = Schema.Lookup(new Guid("6f1e1d7a-3b0c-4f5e-9a41-2f8d0c6b7e15"));

@@ -301,7 +301,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
 
             var outer = new Transaction(_document, "outer");
             outer.Start();
-            Assert.False(_document.Transaction(() => true, null));
+            Assert.True(_document.Transaction(() => true, null));
             Assert.Equal(3, _document.Transaction(() => _document.SubTransaction(() => 3), null));
             Assert.Throws<Autodesk.Revit.Exceptions.InvalidOperationException>(() => _document.Transaction(() => true, new TransactionOptions("inner")));
             Assert.Same(_document, _document.SubTransaction(() => pipe.Offset(P(0, 1))));

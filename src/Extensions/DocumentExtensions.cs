@@ -258,7 +258,7 @@ namespace Braletor.Galrovio.Revit.Extensions
         {
             Transaction transaction = null;
             // With null options no transaction is opened and the handler runs inside the caller's
-            // transaction; the return is then always false.
+            // transaction; the return is then the handler's result.
             if (options != null)
             {
                 var name = string.IsNullOrWhiteSpace(options.TransactionName) ? "modification" : options.TransactionName;
@@ -271,11 +271,12 @@ namespace Braletor.Galrovio.Revit.Extensions
                 }
             }
 
+            bool? result;
             try
             {
                 transaction?.Start();
                 // Commit happens only on true; false or a null handler rolls back.
-                var result = handler?.Invoke();
+                result = handler?.Invoke();
                 if (result != null)
                 {
                     if (result.Value)
@@ -300,7 +301,7 @@ namespace Braletor.Galrovio.Revit.Extensions
 
             // True only when the transaction ended committed; a commit that the failure handling
             // rolls back gives false.
-            return transaction?.HasEnded() == true && transaction.GetStatus() == TransactionStatus.Committed;
+            return transaction == null ? result == true : transaction.HasEnded() && transaction.GetStatus() == TransactionStatus.Committed;
         }
 
         /// <summary>
