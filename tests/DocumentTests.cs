@@ -212,11 +212,12 @@ namespace Braletor.Galrovio.Revit.UnitTests
         [Fact]
         public void DrawBoxesFacesAxesAndText()
         {
-            var box = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(2, 3, 4) };
-            DraftingUtils.DrawBoundingBox(_document, box);
+            var turned = Transform.CreateRotationAtPoint(XYZ.BasisZ, Math.PI / 6, XYZ.Zero);
+            DraftingUtils.DrawBoundingBox(_document, new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(2, 3, 4), Transform = turned });
             var lines = ModelLines();
             Assert.Equal(12, lines.Count);
             Assert.Equal(2 * 4 + 3 * 4 + 4 * 4, lines.Sum(l => l.Length), 9);
+            Assert.Contains(lines, l => l.GetEndPoint(0).IsAlmostEqualTo(turned.OfPoint(P(2, 3, 4))) || l.GetEndPoint(1).IsAlmostEqualTo(turned.OfPoint(P(2, 3, 4))));
             DraftingUtils.DrawBoundingBox(_document, new Element(_document, BuiltInCategory.OST_Walls, P(10, 0), P(11, 1, 1)));
             Assert.Equal(24, ModelLines().Count);
             DraftingUtils.DrawPlanarFace(_document, GeometryUtils.GetElementUpwardsPlanarFaces(new Element(_document, BuiltInCategory.OST_Floors, P(0, 0), P(5, 5, 1))).Single());
@@ -234,6 +235,10 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Equal(0.5 / 304.8, type.get_Parameter(BuiltInParameter.TEXT_SIZE).AsDouble(), 12);
             DraftingUtils.DrawText(_document, P(0, 0), " ");
             Assert.Equal(5, new FilteredElementCollector(_document).OfClass(typeof(TextNote)).Count());
+            var second = NewDocument();
+            DraftingUtils.DrawText(second, P(0, 0), "b");
+            var secondNote = new FilteredElementCollector(second).OfClass(typeof(TextNote)).Single();
+            Assert.Equal("DraftUtils default text - 0.5 mm", second.GetElement(secondNote.GetTypeId())?.Name);
         }
 
         [Fact]

@@ -14,7 +14,8 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
     public static class DraftingUtils
     {
         /// <summary>
-        /// Cached across calls and documents; it belongs to the first document that needed it.
+        /// Cached across calls for the document that needed it last; another document finds or
+        /// makes its own.
         /// </summary>
         private static TextNoteType _defaultTextNoteType;
 
@@ -43,10 +44,10 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                 return;
             }
 
-            // Min and Max are in the box's own coordinates, so they are mapped to model
-            // coordinates first.
-            var min = boundingBox.Transform.OfPoint(boundingBox.Min);
-            var max = boundingBox.Transform.OfPoint(boundingBox.Max);
+            // Min and Max are in the box's own coordinates, so the edges are found there and each
+            // corner is mapped to model coordinates as it is drawn.
+            var min = boundingBox.Min;
+            var max = boundingBox.Max;
             var vertexes = new List<XYZ>
                            {
                                min,
@@ -68,7 +69,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                                  // is an edge and not a diagonal.
                                  if ((tuple.Item1.X.IsEqualTo(tuple.Item2.X) && tuple.Item1.Y.IsEqualTo(tuple.Item2.Y)) || (tuple.Item1.X.IsEqualTo(tuple.Item2.X) && tuple.Item1.Z.IsEqualTo(tuple.Item2.Z)) || (tuple.Item1.Y.IsEqualTo(tuple.Item2.Y) && tuple.Item1.Z.IsEqualTo(tuple.Item2.Z)))
                                  {
-                                     DrawModelLine(document, tuple.Item1, tuple.Item2, false);
+                                     DrawModelLine(document, boundingBox.Transform.OfPoint(tuple.Item1), boundingBox.Transform.OfPoint(tuple.Item2), false);
                                  }
                              });
         }
@@ -232,7 +233,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
 
         private static TextNoteType GetDefaultTextNoteType(Document document)
         {
-            if (_defaultTextNoteType == null)
+            if (_defaultTextNoteType == null || !_defaultTextNoteType.Document.Equals(document))
             {
                 var textHeight = 0.5;
                 // A fixed name lets later calls find the type made earlier; 0.5 formats as "0.5
