@@ -190,11 +190,11 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var inside = Pipe.Create(linked, P(2, 2), P(6, 2), 0.5);
             Pipe.Create(linked, P(2, 20), P(6, 20), 0.5);
             Duct.Create(linked, P(2, 4), P(6, 4), ConnectorProfileType.Round, 1, 0);
-            var link = RevitLinkInstance.Create(_document, linked, Transform.CreateTranslation(P(100, 0)));
-            App.Picks.Enqueue(ScriptedPick.Box(P(100, 0), P(110, 10)));
+            var link = RevitLinkInstance.Create(_document, linked, Transform.CreateRotationAtPoint(XYZ.BasisZ, Math.PI / 2, XYZ.Zero));
+            App.Picks.Enqueue(ScriptedPick.Box(P(-8, -1), P(1, 8)));
             var picked = RevitSelectionUtils.PickElementsWithinLinkInstance(_uiDocument, link, new DelegateElementSelectionFilter(e => e is Pipe));
             Assert.Equal(new[] { inside.Id }, picked.Select(e => e.Id));
-            App.Picks.Enqueue(ScriptedPick.Box(P(100, 0), P(100, 0)));
+            App.Picks.Enqueue(ScriptedPick.Box(P(0, 0), P(0, 0)));
             Assert.Empty(RevitSelectionUtils.PickElementsWithinLinkInstance(_uiDocument, link, null, "drag"));
         }
 

@@ -331,10 +331,15 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
 
                 // The inverse of the link's total transform maps the view-space outline into the
                 // linked model's coordinates.
+                // Every corner is mapped, and the outline runs from the smallest to the largest
+                // mapped coordinate on each axis, so a turned link does not invert it.
                 var transform = ((Instance) revitLinkInstance).GetTotalTransform().Inverse;
+                var (min, max) = (displayOutline.MinimumPoint, displayOutline.MaximumPoint);
+                var corners = (from x in new[] { min.X, max.X } from y in new[] { min.Y, max.Y } from z in new[] { min.Z, max.Z }
+                               select transform.OfPoint(new XYZ(x, y, z))).ToList();
                 var originalOutline =
-                    new Outline(transform.OfPoint(displayOutline.MinimumPoint),
-                        transform.OfPoint(displayOutline.MaximumPoint)); //PickBox返回的BoundingBoxXYZ始终是按当前视图的方向设置的, 并非按照Enclosing的"必须完全处于PickPoint框内"的规定
+                    new Outline(new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), corners.Min(p => p.Z)),
+                        new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), corners.Max(p => p.Z))); //PickBox返回的BoundingBoxXYZ始终是按当前视图的方向设置的, 并非按照Enclosing的"必须完全处于PickPoint框内"的规定
                 pickedElements.AddRange(new FilteredElementCollector(revitLinkInstance.GetLinkDocument()).WherePasses(new BoundingBoxIsInsideFilter(originalOutline))
                     .Where(element => selectionFilter?.AllowElement(element) ?? true));
             }
