@@ -64,7 +64,7 @@ namespace Autodesk.Revit.Creation
                 throw new ArgumentException("Curve must be in the plane");
             }
 
-            return new ModelCurve(_document, curve, sketchPlane);
+            return new ModelCurve(_document, curve);
         }
 
         private FamilyInstance Place(XYZ location, FamilySymbol symbol, Curve curve, Level level, bool withLayout)

@@ -3,46 +3,44 @@ namespace Autodesk.Revit.Exceptions
 {
     public class ApplicationException : System.ApplicationException
     {
-        public ApplicationException(string message) : base(message) { }
+        internal ApplicationException(string message) : base(message) { }
     }
 
     public class InvalidOperationException : ApplicationException
     {
-        public InvalidOperationException(string message) : base(message) { }
+        internal InvalidOperationException(string message) : base(message) { }
     }
 
     public class ArgumentException : ApplicationException
     {
-        public ArgumentException(string message) : base(message) { }
+        internal ArgumentException(string message) : base(message) { }
     }
 
-    public class ArgumentNullException : ArgumentException
+    internal class ArgumentNullException : ArgumentException
     {
-        public ArgumentNullException(string message) : base(message) { }
+        internal ArgumentNullException(string message) : base(message) { }
     }
 
     public class ArgumentsInconsistentException : ArgumentException
     {
-        public ArgumentsInconsistentException(string message) : base(message) { }
+        internal ArgumentsInconsistentException(string message) : base(message) { }
     }
 
     /// <summary>The user cancelled a pick.</summary>
     public class OperationCanceledException : ApplicationException
     {
-        public OperationCanceledException(string message) : base(message) { }
+        internal OperationCanceledException(string message) : base(message) { }
     }
 }
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual, ReadOnly }
+    public enum TransactionMode { Manual }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]
     public class TransactionAttribute : System.Attribute
     {
-        public TransactionAttribute(TransactionMode mode) => Mode = mode;
-
-        public TransactionMode Mode { get; }
+        public TransactionAttribute(TransactionMode mode) { }
     }
 }
 

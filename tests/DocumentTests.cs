@@ -142,8 +142,8 @@ namespace Braletor.Galrovio.Revit.UnitTests
             }
 
             var walls = elements[0].Category;
-            var child = new Category(new ElementId(9001), "Child", CategoryType.Model, walls);
-            var grandchild = new Category(new ElementId(9002), "Grandchild", CategoryType.Model, child);
+            var child = new Category(new ElementId(9001), CategoryType.Model, walls);
+            var grandchild = new Category(new ElementId(9002), CategoryType.Model, child);
             Assert.Same(walls, grandchild.GetRootCategory());
             Assert.Same(walls, walls.GetRootCategory());
             Assert.Null(((Category)null).GetRootCategory());

@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB.Plumbing
             : base(document, BuiltInCategory.OST_PipeCurves, name, BuiltInCategory.OST_PipeFitting, Domain.DomainPiping, ConnectorProfileType.Round, true) { }
     }
 
-    public class FlexPipeType : MEPCurveType
+    internal class FlexPipeType : MEPCurveType
     {
         internal FlexPipeType(Document document, string name)
             : base(document, BuiltInCategory.OST_FlexPipeCurves, name, BuiltInCategory.OST_PipeFitting, Domain.DomainPiping, ConnectorProfileType.Round, false) { }
@@ -42,13 +42,13 @@ namespace Autodesk.Revit.DB.Plumbing
 
 namespace Autodesk.Revit.DB.Mechanical
 {
-    public class DuctType : MEPCurveType
+    internal class DuctType : MEPCurveType
     {
         internal DuctType(Document document, string name, ConnectorProfileType shape)
             : base(document, BuiltInCategory.OST_DuctCurves, name, BuiltInCategory.OST_DuctFitting, Domain.DomainHvac, shape, true) { }
     }
 
-    public class FlexDuctType : MEPCurveType
+    internal class FlexDuctType : MEPCurveType
     {
         internal FlexDuctType(Document document, string name, ConnectorProfileType shape)
             : base(document, BuiltInCategory.OST_FlexDuctCurves, name, BuiltInCategory.OST_DuctFitting, Domain.DomainHvac, shape, false) { }
@@ -92,7 +92,7 @@ namespace Autodesk.Revit.DB.Electrical
             : base(document, BuiltInCategory.OST_CableTray, name, BuiltInCategory.OST_CableTrayFitting, Domain.DomainCableTrayConduit, ConnectorProfileType.Rectangular, false) { }
     }
 
-    public class ConduitType : MEPCurveType
+    internal class ConduitType : MEPCurveType
     {
         internal ConduitType(Document document, string name)
             : base(document, BuiltInCategory.OST_Conduit, name, BuiltInCategory.OST_ConduitFitting, Domain.DomainCableTrayConduit, ConnectorProfileType.Round, false) { }

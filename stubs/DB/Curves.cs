@@ -9,7 +9,7 @@ using ArgumentNullException = Autodesk.Revit.Exceptions.ArgumentNullException;
 
 namespace Autodesk.Revit.DB
 {
-    public enum SetComparisonResult { Disjoint, Overlap, Subset, Superset, Equal }
+    public enum SetComparisonResult { Disjoint, Overlap, Equal }
 
     public class IntersectionResult
     {
@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
     public class IntersectionResultArray : IEnumerable
     {
         private readonly List<IntersectionResult> _items = new List<IntersectionResult>();
-        public IntersectionResult get_Item(int index) => _items[index];
+        internal IntersectionResult get_Item(int index) => _items[index];
         internal void Append(IntersectionResult item) => _items.Add(item);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }

@@ -39,10 +39,9 @@ namespace Autodesk.Revit.DB
             application?.Opened(this);
         }
 
-        public Application Application { get; }
+        internal Application Application { get; }
         public Creation.Document Create { get; }
         public View ActiveView { get; set; }
-        public bool IsValidObject => true;
         internal Level DefaultLevel { get; }
         internal Transaction OpenTransaction { get; set; }
         internal List<Tuple<ElementId, ElementId>> Joins { get; } = new List<Tuple<ElementId, ElementId>>();
@@ -85,7 +84,7 @@ namespace Autodesk.Revit.DB
             if (!_categories.TryGetValue(category, out var result))
             {
                 var type = category == BuiltInCategory.OST_TextNotes ? CategoryType.Annotation : CategoryType.Model;
-                _categories[category] = result = new Category(new ElementId(category), category.ToString().Replace("OST_", ""), type);
+                _categories[category] = result = new Category(new ElementId(category), type);
             }
 
             return result;
@@ -178,9 +177,9 @@ namespace Autodesk.Revit.DB
         private Family FindFamily(string name) => Elements.OfType<Family>().FirstOrDefault(f => f.Name == name);
     }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
-    public enum FailureProcessingResult { Continue, ProceedWithCommit, WaitForUserInput, ProceedWithRollBack }
+    public enum FailureProcessingResult { Continue, ProceedWithRollBack }
 
     public class FailuresAccessor
     {
@@ -206,19 +205,13 @@ namespace Autodesk.Revit.DB
     /// One open transaction a document at a time; at commit the failures preprocessor may roll it
     /// back. A roll back undoes its changes, the last first.
     /// </summary>
-    public class Transaction : IDisposable
+    public class Transaction
     {
         private readonly Document _document;
         private FailureHandlingOptions _options = new FailureHandlingOptions();
         private TransactionStatus _status = TransactionStatus.Uninitialized;
 
-        public Transaction(Document document, string name)
-        {
-            _document = document;
-            Name = name;
-        }
-
-        public string Name { get; }
+        public Transaction(Document document, string name) => _document = document;
 
         internal List<Action> Log { get; } = new List<Action>();
 
@@ -247,18 +240,10 @@ namespace Autodesk.Revit.DB
         }
 
         public TransactionStatus GetStatus() => _status;
-        public bool HasStarted() => _status == TransactionStatus.Started;
+        internal bool HasStarted() => _status == TransactionStatus.Started;
         public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
         public FailureHandlingOptions GetFailureHandlingOptions() => new FailureHandlingOptions().SetFailuresPreprocessor(_options.Preprocessor);
         public void SetFailureHandlingOptions(FailureHandlingOptions options) => _options = options;
-
-        public void Dispose()
-        {
-            if (HasStarted())
-            {
-                RollBack();
-            }
-        }
 
         private void EnsureStarted()
         {
@@ -293,7 +278,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A sub-transaction needs an open transaction on its document; its roll back undoes its own changes.</summary>
-    public class SubTransaction : IDisposable
+    public class SubTransaction
     {
         private readonly Document _document;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
@@ -319,12 +304,6 @@ namespace Autodesk.Revit.DB
             _status = Ended(TransactionStatus.RolledBack);
             Transaction.Undo(_document, _document.OpenTransaction.Log, _mark);
             return _status;
-        }
-        public TransactionStatus GetStatus() => _status;
-        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
-
-        public void Dispose()
-        {
         }
 
         private TransactionStatus Ended(TransactionStatus status)

@@ -7,9 +7,9 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { Double, ElementId }
 
-    public enum CategoryType { Invalid, Model, Annotation, Internal, AnalyticalModel }
+    public enum CategoryType { Model, Annotation }
 
     public enum BuiltInParameter
     {
@@ -54,7 +54,7 @@ namespace Autodesk.Revit.DB
     {
         public ElementId(int id) => IntegerValue = id;
 
-        public ElementId(BuiltInCategory category) : this((int)category) { }
+        internal ElementId(BuiltInCategory category) : this((int)category) { }
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
@@ -80,16 +80,14 @@ namespace Autodesk.Revit.DB
     public class Category
     {
         /// <summary>A category; the id of a built-in one is its BuiltInCategory value.</summary>
-        public Category(ElementId id, string name, CategoryType categoryType = CategoryType.Model, Category parent = null)
+        public Category(ElementId id, CategoryType categoryType = CategoryType.Model, Category parent = null)
         {
             Id = id;
-            Name = name;
             CategoryType = categoryType;
             Parent = parent;
         }
 
         public ElementId Id { get; }
-        public string Name { get; }
         public CategoryType CategoryType { get; }
         public Category Parent { get; }
 
@@ -110,7 +108,7 @@ namespace Autodesk.Revit.DB
 
         internal Document Document { get; }
 
-        public string Name { get; }
+        internal string Name { get; }
         public StorageType StorageType { get; }
         public bool HasValue => _value != null;
 
@@ -143,13 +141,8 @@ namespace Autodesk.Revit.DB
     public class LocationPoint : Location
     {
         internal Func<XYZ> Getter;
-        internal Action<XYZ> Setter;
 
-        public XYZ Point
-        {
-            get => Getter();
-            set => Setter(value);
-        }
+        public XYZ Point => Getter();
     }
 
     /// <summary>A curve location; reading gives a copy, and setting moves the end connectors with it.</summary>
@@ -201,7 +194,7 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; internal set; }
         public string UniqueId { get; internal set; }
         public Document Document { get; }
-        public Category Category { get; set; }
+        public Category Category { get; }
         public Location Location { get; internal set; }
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
         public bool IsValidObject { get; internal set; } = true;
@@ -211,7 +204,7 @@ namespace Autodesk.Revit.DB
         public virtual string Name
         {
             get => _name ?? string.Empty;
-            set => _name = value;
+            internal set => _name = value;
         }
 
         public ElementId GetTypeId() => TypeId;
@@ -224,9 +217,6 @@ namespace Autodesk.Revit.DB
             _parameters[parameter.Name] = parameter;
             return parameter;
         }
-
-        /// <summary>Gives the element a parameter that is found by its name only.</summary>
-        public Parameter AddParameter(string name, StorageType storageType) => _parameters[name] = new Parameter(Document, name, storageType);
 
         public Parameter get_Parameter(BuiltInParameter parameterId) => _builtInParameters.TryGetValue(parameterId, out var p) ? p : null;
 
@@ -282,7 +272,7 @@ namespace Autodesk.Revit.DB
             Elevation = elevation;
         }
 
-        public double Elevation { get; set; }
+        public double Elevation { get; }
 
         public double ProjectElevation => Elevation;
 
@@ -324,7 +314,7 @@ namespace Autodesk.Revit.DB
         public FilePath(string path) : base(path) { }
     }
 
-    public enum DetachFromCentralOption { DoNotDetach, DetachAndPreserveWorksets, DetachAndDiscardWorksets, ClearTransmittedSaveAsNewCentral }
+    public enum DetachFromCentralOption { DetachAndDiscardWorksets }
 
     public class OpenOptions
     {
@@ -334,7 +324,7 @@ namespace Autodesk.Revit.DB
 
     public class Rectangle
     {
-        public Rectangle(int left, int top, int right, int bottom)
+        internal Rectangle(int left, int top, int right, int bottom)
         {
             Left = left;
             Top = top;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
-    public enum AccessLevel { Public, Vendor, Application }
+    public enum AccessLevel { Public, Vendor }
 
     public class Field
     {
@@ -14,8 +14,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             ValueType = valueType;
         }
 
-        public string FieldName { get; }
-        public Type ValueType { get; }
+        internal string FieldName { get; }
+        internal Type ValueType { get; }
     }
 
     /// <summary>A schema, registered for the process by its GUID when finished.</summary>
@@ -28,14 +28,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
             GUID = builder.Guid;
             VendorId = builder.VendorId;
-            ReadAccessLevel = builder.ReadAccessLevel;
             WriteAccessLevel = builder.WriteAccessLevel;
             builder.Fields.ForEach(f => _fields[f.FieldName] = f);
         }
 
-        public Guid GUID { get; }
+        internal Guid GUID { get; }
         public string VendorId { get; }
-        public AccessLevel ReadAccessLevel { get; }
         public AccessLevel WriteAccessLevel { get; }
 
         public static Schema Lookup(Guid guid) => Registered.TryGetValue(guid, out var schema) ? schema : null;
@@ -52,15 +50,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public SchemaBuilder(Guid guid) => Guid = guid;
 
         internal Guid Guid { get; }
-        internal string Name { get; private set; }
         internal string VendorId { get; private set; }
-        internal AccessLevel ReadAccessLevel { get; private set; }
         internal AccessLevel WriteAccessLevel { get; private set; }
 
-        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { ReadAccessLevel = level; return this; }
+        public SchemaBuilder SetReadAccessLevel(AccessLevel level) => this;
         public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { WriteAccessLevel = level; return this; }
         public SchemaBuilder SetVendorId(string vendorId) { VendorId = vendorId; return this; }
-        public SchemaBuilder SetSchemaName(string name) { Name = name; return this; }
+        public SchemaBuilder SetSchemaName(string name) => this;
 
         public void AddSimpleField(string fieldName, Type fieldType) => Fields.Add(new Field(fieldName, fieldType));
 
@@ -72,7 +68,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
-        public Entity() { }
+        internal Entity() { }
 
         public Entity(Schema schema) => Schema = schema;
 
@@ -84,7 +80,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             }
         }
 
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
 
         public bool IsValid() => Schema != null;
 

@@ -10,21 +10,19 @@ namespace Autodesk.Revit.DB
 {
     public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
 
-    public enum Domain { Undefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
+    public enum Domain { DomainHvac, DomainPiping, DomainCableTrayConduit }
 
-    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 64, CableTrayConduit = 128 }
+    public enum ConnectorType { End = 1, Curve = 2, CableTrayConduit = 128 }
 
     public enum JunctionType { Tee, Tap }
 
-    public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments, Elbows, Junctions, Crosses, Transitions, Unions, MechanicalJoints, TransitionsRectangularToRound, TransitionsRectangularToOval, TransitionsOvalToRound, Caps }
+    public enum RoutingPreferenceRuleGroupType { Elbows, Junctions, Crosses, Transitions, Unions }
 
-    public enum RoutingPreferenceErrorLevel { None, OnlyWarnings, ErrorsAndWarnings }
+    public enum RoutingPreferenceErrorLevel { None }
 
     public class RoutingCondition
     {
-        public RoutingCondition(double nominalDiameter) => NominalDiameter = nominalDiameter;
-
-        public double NominalDiameter { get; }
+        public RoutingCondition(double nominalDiameter) { }
     }
 
     public class RoutingConditions
@@ -40,7 +38,7 @@ namespace Autodesk.Revit.DB
     {
         public RoutingPreferenceRule(ElementId mepPartId, string description) => MEPPartId = mepPartId;
 
-        public ElementId MEPPartId { get; }
+        internal ElementId MEPPartId { get; }
     }
 
     /// <summary>The fittings a curve type prefers, by group, first rule first.</summary>
@@ -77,9 +75,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<Connector> Items = new List<Connector>();
 
-        internal ConnectorManager(Element owner) => Owner = owner;
-
-        public Element Owner { get; }
         public ConnectorSet Connectors => new ConnectorSet(Items);
     }
 
@@ -107,7 +102,6 @@ namespace Autodesk.Revit.DB
         internal Connector(Element owner, ConnectorManager manager, ConnectorType type, Domain domain, ConnectorProfileType shape, Func<Transform> frame)
         {
             Owner = owner;
-            ConnectorManager = manager;
             Id = manager.Items.Count;
             ConnectorType = type;
             Domain = domain;
@@ -120,7 +114,6 @@ namespace Autodesk.Revit.DB
 
         public int Id { get; }
         public Element Owner { get; }
-        public ConnectorManager ConnectorManager { get; }
         public ConnectorType ConnectorType { get; }
         public Domain Domain { get; }
         public ConnectorProfileType Shape => _curve?.ProfileShape ?? _shape;
@@ -249,15 +242,15 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The profile of the curves of this type.</summary>
-        public ConnectorProfileType Shape { get; }
+        internal ConnectorProfileType Shape { get; }
 
         public FamilySymbol Elbow { get; set; }
         public FamilySymbol Tee { get; set; }
         public FamilySymbol Tap { get; set; }
         public FamilySymbol Cross { get; set; }
         public FamilySymbol Transition { get; set; }
-        public FamilySymbol Union { get; set; }
-        public FamilySymbol MultiShapeTransition { get; set; }
+        public FamilySymbol Union { get; }
+        public FamilySymbol MultiShapeTransition { get; }
         public JunctionType PreferredJunctionType { get; set; } = JunctionType.Tee;
         public RoutingPreferenceManager RoutingPreferenceManager { get; }
     }
@@ -273,7 +266,7 @@ namespace Autodesk.Revit.DB
             Diameter = diameter;
             Width = width;
             Height = height;
-            ConnectorManager = new ConnectorManager(this);
+            ConnectorManager = new ConnectorManager();
             for (var index = 0; index < 2; index++)
             {
                 var end = index;
@@ -290,9 +283,9 @@ namespace Autodesk.Revit.DB
 
         public Level ReferenceLevel => Document.GetElement(LevelId) as Level;
 
-        public double Diameter { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        public double Diameter { get; internal set; }
+        public double Width { get; internal set; }
+        public double Height { get; internal set; }
 
         internal virtual ConnectorProfileType ProfileShape => ConnectorProfileType.Round;
 
@@ -376,7 +369,7 @@ namespace Autodesk.Revit.DB
             Family = family;
         }
 
-        public Family Family { get; }
+        internal Family Family { get; }
         public string FamilyName => Family.Name;
         public bool IsActive { get; private set; }
 
@@ -429,7 +422,7 @@ namespace Autodesk.Revit.DB
             }
             else
             {
-                Location = new LocationPoint { Getter = () => Placement.Origin, Setter = p => Moved(Transform.CreateTranslation(p - Placement.Origin)) };
+                Location = new LocationPoint { Getter = () => Placement.Origin };
             }
 
             if (level != null)
@@ -437,7 +430,7 @@ namespace Autodesk.Revit.DB
                 AddParameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM, StorageType.Double).Set(point.Z - level.ProjectElevation);
             }
 
-            MEPModel = new MEPModel(new ConnectorManager(this));
+            MEPModel = new MEPModel(new ConnectorManager());
             if (withLayout)
             {
                 symbol.Layout.ForEach(l =>
@@ -487,5 +480,5 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { NonStructural, Beam }
 }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
+    public enum ViewDetailLevel { Undefined, Fine }
 
     public class Options
     {
@@ -31,8 +31,8 @@ namespace Autodesk.Revit.DB
             MaximumPoint = maximumPoint;
         }
 
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
+        public XYZ MinimumPoint { get; }
+        public XYZ MaximumPoint { get; }
 
         public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
 
@@ -124,7 +124,7 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ FaceNormal { get; }
-        public XYZ Origin { get; }
+        internal XYZ Origin { get; }
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {

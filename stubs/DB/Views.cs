@@ -11,12 +11,10 @@ namespace Autodesk.Revit.DB
         public Color(byte red, byte green, byte blue)
         {
             Red = red;
-            Green = green;
             Blue = blue;
         }
 
         public byte Red { get; }
-        public byte Green { get; }
         public byte Blue { get; }
     }
 
@@ -57,7 +55,7 @@ namespace Autodesk.Revit.DB
         public View(Document document) : base(document, BuiltInCategory.OST_Views) { }
 
         /// <summary>From the model toward the viewer.</summary>
-        public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
+        public XYZ ViewDirection { get; } = XYZ.BasisZ;
 
         public OverrideGraphicSettings GetElementOverrides(ElementId elementId) =>
             _overrides.TryGetValue(elementId, out var settings) ? new OverrideGraphicSettings(settings) : new OverrideGraphicSettings();
@@ -92,7 +90,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly FillPattern _pattern;
 
-        public FillPatternElement(Document document, string name, bool isSolidFill) : base(document, BuiltInCategory.INVALID)
+        internal FillPatternElement(Document document, string name, bool isSolidFill) : base(document, BuiltInCategory.INVALID)
         {
             Name = name;
             _pattern = new FillPattern(isSolidFill);
@@ -233,19 +231,14 @@ namespace Autodesk.Revit.DB
 
         public static SketchPlane Create(Document document, Plane plane) => new SketchPlane(document, plane);
 
-        public Plane GetPlane() => _plane;
+        internal Plane GetPlane() => _plane;
     }
 
     public class ModelCurve : Element
     {
-        internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document, BuiltInCategory.OST_Lines)
-        {
-            GeometryCurve = curve.Copy();
-            SketchPlane = sketchPlane;
-        }
+        internal ModelCurve(Document document, Curve curve) : base(document, BuiltInCategory.OST_Lines) => GeometryCurve = curve.Copy();
 
         public Curve GeometryCurve { get; }
-        public SketchPlane SketchPlane { get; }
     }
 
     public class TextNoteType : ElementType
@@ -259,7 +252,7 @@ namespace Autodesk.Revit.DB
     {
         public TextNoteOptions(ElementId typeId) => TypeId = typeId;
 
-        public ElementId TypeId { get; set; }
+        internal ElementId TypeId { get; }
     }
 
     public class TextNote : Element
@@ -308,7 +301,7 @@ namespace Autodesk.Revit.DB
             Proximity = proximity;
         }
 
-        public double Proximity { get; }
+        internal double Proximity { get; }
 
         public Reference GetReference() => _reference;
     }

@@ -8,8 +8,6 @@ namespace Autodesk.Revit.DB
     {
         internal const double Tolerance = 1e-9;
 
-        public XYZ() : this(0, 0, 0) { }
-
         public XYZ(double x, double y, double z)
         {
             X = x;
@@ -62,7 +60,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsAlmostEqualTo(XYZ source) => IsAlmostEqualTo(source, Tolerance);
 
-        public bool IsAlmostEqualTo(XYZ source, double tolerance) => DistanceTo(source) <= tolerance;
+        internal bool IsAlmostEqualTo(XYZ source, double tolerance) => DistanceTo(source) <= tolerance;
 
         public override string ToString() => $"({X:0.######}, {Y:0.######}, {Z:0.######})";
     }

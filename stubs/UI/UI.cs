@@ -8,11 +8,11 @@ using Autodesk.Revit.UI.Selection;
 
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
+    public enum Result { Succeeded }
 
-    public enum TaskDialogResult { None, Ok, Cancel, Close }
+    public enum TaskDialogResult { Close }
 
-    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+    public enum ExternalEventRequest { Accepted }
 
     public class TaskDialog
     {
@@ -80,7 +80,7 @@ namespace Autodesk.Revit.UI
 
         public Application Application { get; }
 
-        public Rectangle DrawingAreaExtents { get; set; } = new Rectangle(0, 0, 1920, 1080);
+        public Rectangle DrawingAreaExtents { get; } = new Rectangle(0, 0, 1920, 1080);
 
         /// <summary>The document last opened.</summary>
         public UIDocument ActiveUIDocument
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.UI
 
                 if (!_uiDocuments.TryGetValue(document, out var uiDocument))
                 {
-                    _uiDocuments[document] = uiDocument = new UIDocument(document);
+                    _uiDocuments[document] = uiDocument = new UIDocument(this, document);
                 }
 
                 return uiDocument;
@@ -103,21 +103,30 @@ namespace Autodesk.Revit.UI
         }
     }
 
+    /// <summary>A view's window fills the application's drawing area.</summary>
     public class UIView
     {
-        internal UIView(View view) => ViewId = view.Id;
+        private readonly UIApplication _application;
+
+        internal UIView(UIApplication application, View view)
+        {
+            _application = application;
+            ViewId = view.Id;
+        }
 
         public ElementId ViewId { get; }
         public bool IsValidObject => true;
-        public Rectangle GetWindowRectangle() => new Rectangle(100, 100, 1100, 800);
+        public Rectangle GetWindowRectangle() => _application.DrawingAreaExtents;
     }
 
     public class UIDocument
     {
         private readonly Dictionary<ElementId, UIView> _views = new Dictionary<ElementId, UIView>();
+        private readonly UIApplication _application;
 
-        public UIDocument(Document document)
+        internal UIDocument(UIApplication application, Document document)
         {
+            _application = application;
             Document = document;
             Selection = new Selection.Selection(this);
         }
@@ -125,11 +134,7 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public Selection.Selection Selection { get; }
 
-        public View ActiveView
-        {
-            get => Document.ActiveView;
-            set => Document.ActiveView = value;
-        }
+        public View ActiveView => Document.ActiveView;
 
         public View ActiveGraphicalView => Document.ActiveView;
 
@@ -148,7 +153,7 @@ namespace Autodesk.Revit.UI
 
             if (!_views.TryGetValue(view.Id, out var uiView))
             {
-                _views[view.Id] = uiView = new UIView(view);
+                _views[view.Id] = uiView = new UIView(_application, view);
             }
 
             return new List<UIView> { uiView };
@@ -171,9 +176,9 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
+    public enum ObjectType { Element }
 
-    public enum PickBoxStyle { Crossing, Enclosing, Directional }
+    public enum PickBoxStyle { Enclosing }
 
     public interface ISelectionFilter
     {
