@@ -24,9 +24,9 @@ namespace Braletor.Galrovio.Revit.Tests
 
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
+            Container.Singleton(commandData.Application);
             // The external event lets Connect run again after each pair, so the tool keeps asking
             // for the next pair until the user cancels.
-            Container.Singleton(commandData.Application);
             Event = ExternalEvent.Create(this);
             Connect();
             return Result.Succeeded;

@@ -20,16 +20,7 @@ namespace Braletor.Galrovio.Tools.IoC
         /// </summary>
         public T GetService<T>()
         {
-            Func<object> factory;
-            lock (_factories)
-            {
-                if (!_factories.TryGetValue(typeof(T), out factory))
-                {
-                    return default(T);
-                }
-            }
-
-            return (T)factory();
+            return _factories.TryGetValue(typeof(T), out var factory) ? (T)factory() : default(T);
         }
 
         /// <summary>
@@ -37,11 +28,7 @@ namespace Braletor.Galrovio.Tools.IoC
         /// </summary>
         public SimpleContainer Register(Type serviceType, Func<object> factory)
         {
-            lock (_factories)
-            {
-                _factories[serviceType] = factory;
-            }
-
+            _factories[serviceType] = factory;
             return this;
         }
     }
