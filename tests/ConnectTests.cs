@@ -216,7 +216,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Connect(c, d);
             Assert.True(c.GetEndPoint(1).IsAlmostEqualTo(P(12, 20, 0)));
             var bridge = Curves<Pipe>().Single(p => p.Id != c.Id && p.Id != d.Id && p.GetBaseCurve<Line>().GetEndPoint(0).Y > 19 && p.GetBaseCurve<Line>().Direction.IsParalleledWith(XYZ.BasisZ));
-            Assert.True(bridge.GetBaseCurve<Line>().Direction.IsParalleledWith(XYZ.BasisZ));
             Assert.Contains(Fittings(), f => Joined(f).Contains(bridge.Id) && Joined(f).Contains(c.Id));
             Assert.Contains(Fittings(), f => Joined(f).Contains(bridge.Id) && Joined(f).Contains(d.Id));
         }

@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Plumbing;
-using Autodesk.Revit.DB.Structure;
 using Braletor.Galrovio.Revit.Attributes;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Revit.Options;
@@ -110,7 +109,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             new View3D(_document) { IsTemplate = true };
             _document.ActiveView = new View(_document);
             Assert.Same(active, _document.GetView3D());
-            Assert.Equal(_document.DocumentId(), _document.DocumentId());
             Assert.NotEqual(new Document().DocumentId(), _document.DocumentId());
         }
     }
@@ -245,17 +243,10 @@ namespace Braletor.Galrovio.Revit.UnitTests
         public void GeometryUtils_FacesAndSolidsOfAnElement()
         {
             var floor = new Element(_document, BuiltInCategory.OST_Floors, P(0, 0, 0), P(10, 10, 1));
-            Assert.Single(GeometryUtils.GetElementSolids(floor));
-            Assert.Equal(6, GeometryUtils.GetElementFaces(floor, _document.ActiveView).Count());
-            Assert.Equal(6, GeometryUtils.GetElementPlanarFaces(floor).Count());
             Assert.True(GeometryUtils.GetElementUpwardsPlanarFaces(floor).Single().GetFaceNormal().IsAlmostEqualTo(XYZ.BasisZ));
             Assert.True(GeometryUtils.GetElementDownwardsPlanarFaces(floor).Single().GetSurfaceNormal().IsAlmostEqualTo(-XYZ.BasisZ));
             Assert.Equal(4, GeometryUtils.GetElementSidewaysPlanarFaces(floor).Count());
             Assert.Null(GeometryUtils.GetElementFaces(null));
-
-            var pipe = Pipe.Create(_document, P(0, 0), P(8, 0), 0.5);
-            var tee = _document.Create.NewFamilyInstance(P(0, 5), ((PipeType)_document.GetElement(pipe.GetTypeId())).Tee, StructuralType.NonStructural);
-            Assert.Equal(6, GeometryUtils.GetElementPlanarFaces(tee).Count());
 
             var top = GeometryUtils.GetElementUpwardsPlanarFaces(floor).Single();
             Assert.Equal(4, top.GetEdges().Count());

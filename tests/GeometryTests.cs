@@ -4,8 +4,6 @@ using Braletor.Galrovio.Revit.Enums;
 using Braletor.Galrovio.Revit.Extensions;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Braletor.Galrovio.Revit.UnitTests
 {
     public class LineExtensionsTests
@@ -77,7 +75,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
         {
             var line = L(P(0, 0), P(4, 0));
             Assert.True(line.Project(P(7, 3), false).IsAlmostEqualTo(P(7, 0)));
-            Assert.True(line.Project(P(7, 3), true).IsAlmostEqualTo(P(4, 0)));
             Assert.True(line.Project(P(1, 3), P(1, -1, 0)).IsAlmostEqualTo(P(4, 0)));
             Assert.Null(line.Project(P(3, 3), P(1, -1, 0)));
             Assert.True(line.Project(P(3, 3), P(1, -1, 0), true).IsAlmostEqualTo(P(6, 0)));

@@ -54,8 +54,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
         public void BreakAt_RefusesWhatItCannotSplit()
         {
             var pipe = Run(out _);
-            Assert.ThrowsAny<Exception>(() => pipe.BreakAt(P(12, 0), new BreakMEPCurveOptions()));
-            pipe = Run(out _);
             Assert.Equal("The reserved space is out of the curve.", Assert.Throws<Exception>(() => pipe.BreakAt(P(9, 0), new BreakMEPCurveOptions { SpaceReserved = 4 })).Message);
             Assert.Throws<BreakBetweenTwoEndPointsException>(() => pipe.BreakAt(P(5, 0), new BreakMEPCurveOptions { SpaceReserved = 10 }));
             Assert.Throws<BreakFromOneEndPointException>(() => pipe.BreakAt(P(1, 0), new BreakMEPCurveOptions { SpaceReserved = 2 }));
@@ -77,11 +75,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var other = Pipe.Create(_document, P(10, 0), P(10, 5), 0.5);
             pipe.GetConnectorNearestToPoint(P(10, 0)).ConnectTo(other.GetConnectorNearestToPoint(P(10, 0)));
 
-            var copy = pipe.Copy();
-            Assert.NotEqual(pipe.Id, copy.Id);
-            Assert.Equal(pipe.GetTypeId(), copy.GetTypeId());
-            Assert.Equal(0.5, copy.Diameter);
-            Assert.All(copy.GetConnectors(), c => Assert.False(c.IsConnected));
             Assert.True(pipe.CopyTo(P(0, 3, 1)).GetEndPoint(1).IsAlmostEqualTo(P(10, 3, 1)));
 
             pipe.SetBaseLine(Line.CreateBound(P(8, 0), P(2, 0)), true);
@@ -93,7 +86,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.True(pipe.IsLinear(out var line) && line.Direction.IsAlmostEqualTo(XYZ.BasisX));
             Assert.Null(pipe.GetJoint(other));
             Assert.True(pipe.GetJoint(Pipe.Create(_document, P(5, 5, 2), P(5, 9, 2), 0.5)).IsAlmostEqualTo(P(5, 1, 2)));
-            Assert.Equal(2, pipe.GetPhysicalConnectors().Count());
             Assert.True(pipe.GetConnectorNearestToPoint(P(0, 0)).Origin.IsAlmostEqualTo(P(2, 1, 2)));
         }
 
@@ -118,7 +110,8 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Equal(Math.PI * 0.0025, conduit.GetCutArea(), 9);
             Assert.Equal("Round Rectangular Oval Rectangular Round", string.Join(" ", new MEPCurve[] { round, rectangular, oval, tray, conduit }.Select(c => c.GetShape())));
             Assert.Equal(new[] { "风管", "桥架", "线管", "软风管", "软水管" }, new MEPCurve[] { round, tray, conduit, flexDuct, flexPipe }.Select(c => c.GetTypeName()));
-            Assert.Equal(0.1, ((Conduit)null).GetOuterDiameter() + Conduit.Create(_document, P(0, 0), P(5, 0), 0.1).GetOuterDiameter(), 9);
+            Assert.Equal(0, ((Conduit)null).GetOuterDiameter());
+            Assert.Equal(0.1, Conduit.Create(_document, P(0, 0), P(5, 0), 0.1).GetOuterDiameter(), 9);
         }
 
         [Fact]

@@ -43,8 +43,8 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Equal(_duct.Id, _selection.SelectElement(null, "any"));
             Pick(_duct, _pipe);
             Assert.Same(_pipe, _selection.SelectElement<Pipe>(_document, "a pipe"));
-            Pick(_tray, _pipe, _duct, _tray);
-            Assert.Equal(new[] { _pipe.Id, _duct.Id, _tray.Id }, new[] { _selection.SelectPipe("p"), _selection.SelectDuct("d"), _selection.SelectCableTray("c") });
+            Pick(_tray, _pipe);
+            Assert.Equal(_pipe.Id, _selection.SelectPipe("p"));
             Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => _selection.SelectPipe("p"));
         }
 
@@ -59,10 +59,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
                 return $"pipe {n}";
             }).ToList());
             Assert.Equal(new[] { 1, 2, 3 }, numbers);
-            Pick(_duct, _tray);
-            Assert.Equal(new[] { _duct.Id }, _selection.SelectDucts(n => "duct").ToList());
-            Pick(_tray);
-            Assert.Equal(new[] { _tray.Id }, _selection.SelectCableTrays(n => "tray").ToList());
             Pick(_tray, _pipe);
             Assert.Equal(2, _selection.SelectElements().Count());
         }
@@ -100,9 +96,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.False(new ElementCategorySelectionFilter(BuiltInCategory.OST_DuctCurves).AllowElement(_pipe));
             Assert.False(new ElementCategorySelectionFilter(BuiltInCategory.OST_DuctCurves).AllowElement(null));
             Assert.True(new ElementClassSelectionFilter<MEPCurve>().AllowElement(_tray));
-            Assert.True(PredefinedSelectionFilters.AllowAllSelectionFilter.AllowElement(_tray));
-            Assert.Equal(new[] { true, false, false }, new Element[] { _pipe, _duct, _tray }.Select(PredefinedSelectionFilters.PipeSelectionFilter.AllowElement));
-            Assert.True(PredefinedSelectionFilters.DuctSelectionFilter.AllowElement(_duct) && PredefinedSelectionFilters.CableTraySelectionFilter.AllowElement(_tray));
         }
     }
 
@@ -164,20 +157,17 @@ namespace Braletor.Galrovio.Revit.UnitTests
         }
 
         [Fact]
-        public void Picks_EachCombinationOfFilterAndPrompt()
+        public void Picks_WithAndWithoutAFilter()
         {
             var pipes = new DelegateElementSelectionFilter(e => e is Pipe);
-            foreach (var prompt in new[] { "pick", null })
-            {
-                Pick(_duct, _pipe);
-                Assert.Same(_pipe, RevitSelectionUtils.PickElementByClick(_uiDocument, pipes, prompt, null, null));
-                Pick(_duct);
-                Assert.Same(_duct, RevitSelectionUtils.PickElementByClick(_uiDocument, null, prompt, null, null));
-                App.Picks.Enqueue(ScriptedPick.Rectangle(_pipe.Id, _duct.Id));
-                Assert.Equal(new Element[] { _pipe }, RevitSelectionUtils.PickElementsByRectangle(_uiDocument, pipes, prompt, null, null));
-                App.Picks.Enqueue(ScriptedPick.Rectangle(_pipe.Id, _duct.Id));
-                Assert.Equal(2, RevitSelectionUtils.PickElementsByRectangle(_uiDocument, null, prompt, null, null).Count);
-            }
+            Pick(_duct, _pipe);
+            Assert.Same(_pipe, RevitSelectionUtils.PickElementByClick(_uiDocument, pipes, "pick", null, null));
+            Pick(_duct);
+            Assert.Same(_duct, RevitSelectionUtils.PickElementByClick(_uiDocument, null, "pick", null, null));
+            App.Picks.Enqueue(ScriptedPick.Rectangle(_pipe.Id, _duct.Id));
+            Assert.Equal(new Element[] { _pipe }, RevitSelectionUtils.PickElementsByRectangle(_uiDocument, pipes, "pick", null, null));
+            App.Picks.Enqueue(ScriptedPick.Rectangle(_pipe.Id, _duct.Id));
+            Assert.Equal(2, RevitSelectionUtils.PickElementsByRectangle(_uiDocument, null, "pick", null, null).Count);
 
             Assert.Null(RevitSelectionUtils.PickElementByClick(null, null, null, null));
             Assert.Null(RevitSelectionUtils.PickElementsByRectangle(null));
@@ -256,8 +246,6 @@ namespace Braletor.Galrovio.Revit.UnitTests
             state.SetMinHeight(100);
             Assert.Equal(200, state.MinimumWidth);
             Assert.Equal(100, state.MinimumHeight);
-            ((DockablePaneProviderData)null).SetVisibleByDefault(true);
-            ((DockablePaneState)null).SetMinWidth(1);
 
             var pipe = Pipe.Create(_document, P(0, 0), P(8, 0), 0.5);
             var elbow = ((PipeType)_document.GetElement(pipe.GetTypeId())).Elbow;

@@ -6,6 +6,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Braletor.Galrovio.Revit.Tests;
+using Xunit;
+
+// The tests share one application and one container, as Revit's process does, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Braletor.Galrovio.Revit.UnitTests
 {
