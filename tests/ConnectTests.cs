@@ -218,6 +218,14 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var bridge = Curves<Pipe>().Single(p => p.Id != c.Id && p.Id != d.Id && p.GetBaseCurve<Line>().GetEndPoint(0).Y > 19 && p.GetBaseCurve<Line>().Direction.IsParalleledWith(XYZ.BasisZ));
             Assert.Contains(Fittings(), f => Joined(f).Contains(bridge.Id) && Joined(f).Contains(c.Id));
             Assert.Contains(Fittings(), f => Joined(f).Contains(bridge.Id) && Joined(f).Contains(d.Id));
+
+            // Neither foot on its run and the second curve thinner: each run is trimmed and joined to the bridge once.
+            var e = Pipe.Create(_document, P(0, 40, 0), P(10, 40, 0), 0.5);
+            var f = Pipe.Create(_document, P(12, 42, 3), P(12, 50, 3), 0.25);
+            Connect(e, f);
+            var eBridge = Curves<Pipe>().Single(p => p.GetBaseCurve<Line>().GetEndPoint(0).Y > 39 && p.GetBaseCurve<Line>().Direction.IsParalleledWith(XYZ.BasisZ));
+            Assert.Single(Fittings(), fitting => Joined(fitting).Contains(eBridge.Id) && Joined(fitting).Contains(e.Id));
+            Assert.Single(Fittings(), fitting => Joined(fitting).Contains(eBridge.Id) && Joined(fitting).Contains(f.Id));
         }
 
         [Fact]

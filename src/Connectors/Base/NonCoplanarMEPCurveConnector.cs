@@ -78,9 +78,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 mainCurve.SetBaseLine(Line.CreateBound(majorCurveJoint, bridgeJoint2));
             }
 
-            // Main run to bridge first, then the thinner run to the bridge.
+            // Main run to bridge first, then the branch run to the bridge.
             bridgeCurve.Connect(mainCurve, context.Options);
-            thinnerCurve.Connect(bridgeCurve, context.Options);
+            branchCurve.Connect(bridgeCurve, context.Options);
         }
 
         protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
