@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using Braletor.Galrovio.Revit.Connectors;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Revit.Interfaces;
 using Braletor.Galrovio.Revit.Options;
@@ -260,6 +261,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var parallel = Pipe.Create(_document, P(15, 10, 10), P(25, 10, 10), 0.5);
             Assert.False(far.CanConnect(parallel, Options));
             Assert.Equal("No connector is found for the given context", Assert.Throws<NotImplementedException>(() => far.Connect(parallel, Options)).Message);
+            Assert.True(new MEPCurveConnectContext<Pipe>(far, parallel, Options).DirectionFromJoint1.IsZeroLength());
         }
 
         [Fact]

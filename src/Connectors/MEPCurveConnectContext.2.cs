@@ -34,12 +34,12 @@ namespace Braletor.Galrovio.Revit.Connectors
         /// there is no joint.
         /// </summary>
         internal XYZ DirectionFromJoint1 => _directionFromJoint1
-                                         ?? (_directionFromJoint1 = -Joint?.Subtract(NearEndToJoint1)
-                                                                          .Normalize() ?? XYZ.Zero);
+                                         ?? (_directionFromJoint1 = Joint?.Subtract(NearEndToJoint1)
+                                                                          .Normalize().Negate() ?? XYZ.Zero);
 
         internal XYZ DirectionFromJoint2 => _directionFromJoint2
-                                         ?? (_directionFromJoint2 = -Joint?.Subtract(NearEndToJoint2)
-                                                                          .Normalize() ?? XYZ.Zero);
+                                         ?? (_directionFromJoint2 = Joint?.Subtract(NearEndToJoint2)
+                                                                          .Normalize().Negate() ?? XYZ.Zero);
 
         internal XYZ FarEndToJoint1 => _farEndToJoint1
                                     ?? (_farEndToJoint1 = Line1?.GetEndPointFarthestToPoint(Joint));
