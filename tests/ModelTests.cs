@@ -213,6 +213,9 @@ namespace Braletor.Galrovio.Revit.UnitTests
             var breadth = new List<int>();
             graph.BreadthFirstIterate((node, route) => breadth.Add(node.Id));
             Assert.Equal(new[] { pipes[0], pipes[2], pipes[3] }.Select(p => p.Id.IntegerValue), breadth);
+            var routes = new List<string>();
+            pipes[0].GetConnectedCurveGraph(new SearchConnectedMEPCurveOptions<Pipe> { Recursive = true }).BreadthFirstIterate((node, route) => routes.Add(string.Join(",", route.Select(n => n.Id))));
+            Assert.Equal(string.Join(",", pipes.Take(3).Select(p => p.Id.IntegerValue)), routes.Last());
             var depth = new List<int>();
             graph.DepthFirstIterate((node, route) => depth.Add(route.Count));
             Assert.Equal(new[] { 0, 1, 1, 2 }, depth);

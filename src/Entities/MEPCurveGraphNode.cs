@@ -179,7 +179,7 @@ namespace Braletor.Galrovio.Revit.Entities
                 // a sibling's subtree is still passed to action here, but visited.Add keeps it
                 // from being expanded twice.
                 var childNodes = InnerConnectedNodes.Where(node => !visited.Contains(node)).ToList();
-                var newRoute = route.ToList();
+                var newRoute = route.Reverse().ToList();
                 newRoute.Add(this);
                 childNodes.ForEach(node => action?.Invoke(node, newRoute));
                 childNodes.ForEach(node =>
@@ -198,9 +198,10 @@ namespace Braletor.Galrovio.Revit.Entities
             if (visited.Add(this))
             {
                 var childNodes = InnerConnectedNodes.Where(node => !visited.Contains(node)).ToList();
-                // Selector sees each child once when it is first listed; the node the search
-                // started from is never tested here.
-                result.AddRange(childNodes.Where(selector));
+                // Selector sees each child when it is listed; a child listed again through a
+                // sibling is not added twice, and the node the search started from is never
+                // tested here.
+                result.AddRange(childNodes.Where(node => !result.Contains(node)).Where(selector));
                 childNodes.ForEach(node => node.BreadthFirstSearch(selector, visited, result));
             }
         }
