@@ -117,6 +117,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Null(plane.Intersect(Line.CreateBound(P(1, 1, 5), P(3, 1, 5))));
             Assert.True(plane.Project(P(3, 4, 7)).IsAlmostEqualTo(P(3, 4, 2)));
             Assert.True(plane.Project(P(0, 0, 4), P(1, 0, -1)).IsAlmostEqualTo(P(2, 0, 2)));
+            Assert.True(plane.Project(P(1, 1, 2), P(1, 0, -1)).IsAlmostEqualTo(P(1, 1, 2)));
             var projected = plane.Project(Line.CreateBound(P(0, 0, 5), P(3, 0, 9)));
             Assert.True(projected.GetEndPoint(1).IsAlmostEqualTo(P(3, 0, 2)));
             Assert.Null(plane.Project(Line.CreateBound(P(1, 1, 5), P(1, 1, 9))));

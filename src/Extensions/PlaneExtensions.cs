@@ -64,8 +64,9 @@ namespace Braletor.Galrovio.Revit.Extensions
             var projectionVector = pointOnPlane - point;
             var normalizedDirection = direction.Normalize();
             // Distance to the plane divided by the cosine between the normal offset and the
-            // direction; a direction parallel to the plane divides by zero.
-            return point + projectionVector.GetLength() / (projectionVector.Normalize().DotProduct(normalizedDirection)) * normalizedDirection;
+            // direction; a direction parallel to the plane divides by zero. A point already on the
+            // plane is its own projection.
+            return projectionVector.IsZeroLength() ? point : point + projectionVector.GetLength() / (projectionVector.Normalize().DotProduct(normalizedDirection)) * normalizedDirection;
         }
 
         public static Line Project(this Plane plane, Line line)
