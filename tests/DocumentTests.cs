@@ -297,6 +297,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Empty(JoinGeometryUtils.GetJoinedElements(_document, _far));
             Assert.True(_wall.IsIntersectedWith(_beam));
             Assert.False(_wall.IsIntersectedWith(_far));
+            Assert.False(Level.Create(_document, 2).IsIntersectedWith(_wall));
         }
 
         [Fact]

@@ -151,9 +151,11 @@ namespace Braletor.Galrovio.Revit.Extensions
         {
             if (element == null || another == null) return false;
             var document = element.Document;
-            // The active view's bounding box gives a cheap first filter. A null box, for example
-            // when the element is not shown in that view, throws.
-            var boundingBox = element.get_BoundingBox(document.ActiveView);
+            // The active view's bounding box gives a cheap first filter. When the element is not
+            // shown in that view its model box is used, and an element with no box at all has no
+            // geometry to intersect.
+            var boundingBox = element.get_BoundingBox(document.ActiveView) ?? element.get_BoundingBox(null);
+            if (boundingBox == null) return false;
             var outline = new Outline(boundingBox.Min, boundingBox.Max);
             var boundingBoxIntersectsFilter = new BoundingBoxIntersectsFilter(outline);
 
