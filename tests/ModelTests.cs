@@ -108,6 +108,7 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Equal(Math.PI / 2, oval.GetCutArea(), 9);
             Assert.Equal(1, tray.GetCutArea(), 9);
             Assert.Equal(Math.PI * 0.0025, conduit.GetCutArea(), 9);
+            Assert.Equal(Math.PI / 4, FlexDuct.Create(_document, P(0, 0), P(5, 0), ConnectorProfileType.Round, 1, 0).GetCutArea(), 9);
             Assert.Equal("Round Rectangular Oval Rectangular Round", string.Join(" ", new MEPCurve[] { round, rectangular, oval, tray, conduit }.Select(c => c.GetShape())));
             Assert.Equal(new[] { "风管", "桥架", "线管", "软风管", "软水管" }, new MEPCurve[] { round, tray, conduit, flexDuct, flexPipe }.Select(c => c.GetTypeName()));
             Assert.Equal(0, ((Conduit)null).GetOuterDiameter());

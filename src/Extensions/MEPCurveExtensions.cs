@@ -487,7 +487,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                     // Width.
                     return duct.GetShape() != ConnectorProfileType.Round ? duct.Width : duct.Diameter;
                 case FlexDuct flexDuct:
-                    return flexDuct.Width;
+                    return flexDuct.GetShape() != ConnectorProfileType.Round ? flexDuct.Width : flexDuct.Diameter;
                 case CableTray cableTray:
                     return cableTray.Width;
                 case Conduit conduit:
@@ -517,7 +517,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                 case Duct duct:
                     return duct.GetShape() != ConnectorProfileType.Round ? duct.Height : duct.Diameter;
                 case FlexDuct flexDuct:
-                    return flexDuct.Height;
+                    return flexDuct.GetShape() != ConnectorProfileType.Round ? flexDuct.Height : flexDuct.Diameter;
                 case CableTray cableTray:
                     return cableTray.Height;
                 case Conduit conduit:
@@ -581,7 +581,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                     // A duct of any other shape falls through to return 0.
                     break;
                 case FlexDuct flexDuct:
-                    return flexDuct.Width * flexDuct.Height;
+                    return flexDuct.GetShape() != ConnectorProfileType.Round ? flexDuct.Width * flexDuct.Height : Math.PI * Math.Pow(flexDuct.Diameter / 2, 2);
                 case CableTray cableTray:
                     return cableTray.Width * cableTray.Height;
                 case Conduit conduit:
