@@ -343,6 +343,10 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                 pickedElements.AddRange(new FilteredElementCollector(revitLinkInstance.GetLinkDocument()).WherePasses(new BoundingBoxIsInsideFilter(originalOutline))
                     .Where(element => selectionFilter?.AllowElement(element) ?? true));
             }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException e) // ESC退出Revit选择进程
+            {
+                throw new SelectionCancelledException(e);
+            }
             catch (Exception)
             {
                 // ignored
