@@ -237,6 +237,10 @@ namespace Braletor.Galrovio.Revit.UnitTests
             DraftingUtils.DrawText(second, P(0, 0), "b");
             var secondNote = new FilteredElementCollector(second).OfClass(typeof(TextNote)).Single();
             Assert.Equal("DraftUtils default text - 0.5 mm", second.GetElement(secondNote.GetTypeId())?.Name);
+            var third = NewDocument();
+            third.Transaction(() => { DraftingUtils.DrawText(third, P(0, 0), "c"); return false; }, new TransactionOptions("rolled back"));
+            DraftingUtils.DrawText(third, P(0, 0), "d");
+            Assert.NotNull(third.GetElement(new FilteredElementCollector(third).OfClass(typeof(TextNote)).Single().GetTypeId()));
         }
 
         [Fact]

@@ -14,8 +14,8 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
     public static class DraftingUtils
     {
         /// <summary>
-        /// Cached across calls for the document that needed it last; another document finds or
-        /// makes its own.
+        /// Cached across calls for the document that needed it last; another document, or the same
+        /// one after the type was rolled back, finds or makes its own.
         /// </summary>
         private static TextNoteType _defaultTextNoteType;
 
@@ -233,7 +233,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
 
         private static TextNoteType GetDefaultTextNoteType(Document document)
         {
-            if (_defaultTextNoteType == null || !_defaultTextNoteType.Document.Equals(document))
+            if (_defaultTextNoteType == null || !_defaultTextNoteType.IsValidObject || !_defaultTextNoteType.Document.Equals(document))
             {
                 var textHeight = 0.5;
                 // A fixed name lets later calls find the type made earlier; 0.5 formats as "0.5
