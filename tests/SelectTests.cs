@@ -198,6 +198,10 @@ namespace Braletor.Galrovio.Revit.UnitTests
             Assert.Equal(20, _duct.GetOverrides().Transparency);
             Assert.Equal(90, _duct.TemporaryHighlight(_uiDocument, highlight, () => _duct.GetOverrides().Transparency));
             Assert.Equal(20, _duct.GetOverrides().Transparency);
+            Assert.Throws<OperationCanceledException>(() => _duct.TemporaryHighlight(_uiDocument, highlight, () => throw new OperationCanceledException()));
+            Assert.Equal(20, _duct.GetOverrides().Transparency);
+            Assert.Throws<OperationCanceledException>(() => _duct.TemporaryHighlight<int>(_uiDocument, highlight, () => throw new OperationCanceledException()));
+            Assert.Equal(20, _duct.GetOverrides().Transparency);
             Assert.Equal(20, _duct.TemporaryHighlight(_uiDocument, null, () => _duct.GetOverrides().Transparency));
             Assert.Equal(0, ((Element)null).TemporaryHighlight(_uiDocument, highlight, () => 1));
             Assert.Equal(0, _duct.TemporaryHighlight<int>(_uiDocument, highlight, null));

@@ -57,15 +57,21 @@ namespace Braletor.Galrovio.Revit.Extensions
             }
             catch(Exception e) { }
 
-            action.Invoke();
-            
-            // Restore runs in its own transaction; any failure here is swallowed too.
             try
             {
-                element.Document?.Transaction(() => element.SetOverrides(savedGraphicSettings), 
-                    new TransactionOptions("highlight restore"));
+                action.Invoke();
             }
-            catch (Exception e) { }
+            finally
+            {
+                // Restore runs in its own transaction, even when the action throws; any failure
+                // here is swallowed too.
+                try
+                {
+                    element.Document?.Transaction(() => element.SetOverrides(savedGraphicSettings), 
+                        new TransactionOptions("highlight restore"));
+                }
+                catch (Exception e) { }
+            }
         }
 
         /// <summary>
@@ -92,19 +98,22 @@ namespace Braletor.Galrovio.Revit.Extensions
             }
             catch (Exception e) { }
 
-            var result = func.Invoke();
-
             try
             {
-                element.Document?.Transaction(() =>
-                {
-                    element.SetOverrides(savedGraphicSettings);
-                    uiDocument.RefreshActiveView();
-                }, new TransactionOptions("highlight restore"));
+                return func.Invoke();
             }
-            catch (Exception e) { }
-
-            return result;
+            finally
+            {
+                try
+                {
+                    element.Document?.Transaction(() =>
+                    {
+                        element.SetOverrides(savedGraphicSettings);
+                        uiDocument.RefreshActiveView();
+                    }, new TransactionOptions("highlight restore"));
+                }
+                catch (Exception e) { }
+            }
         }
 
         public static ElementType GetElementType(this Element element)
