@@ -54,7 +54,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         /// 长圆机电曲线连接。
         /// </summary>
         /// <param name="context">管线连接上下文</param>
-        protected abstract void OvalMEPCurveConnector(MEPCurveConnectContext<T> context);
+        protected abstract void OvalMEPCurveConnect(MEPCurveConnectContext<T> context);
 
         /// <summary>
         /// 矩形机电曲线连接。
@@ -106,7 +106,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             }
             else if (context.Shape1 == ConnectorProfileType.Oval && context.Shape2 == ConnectorProfileType.Oval)
             {
-                OvalMEPCurveConnector(context);
+                OvalMEPCurveConnect(context);
             }
         }
 

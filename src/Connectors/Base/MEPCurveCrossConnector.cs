@@ -65,7 +65,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         /// 长圆机电工程曲线连接器。
         /// </summary>
         /// <param name="context">连接器上下文</param>
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             // 长圆机电曲线四通连接。
             var breakOptions = new BreakMEPCurveOptions();

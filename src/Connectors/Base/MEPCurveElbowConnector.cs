@@ -88,7 +88,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         /// 长圆机电连接。
         /// </summary>
         /// <param name="context">连接上下文</param>
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             GeneralConnect(context);
         }

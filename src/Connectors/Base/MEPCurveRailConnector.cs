@@ -21,7 +21,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             this.GeneralConnect(context);
         }
 
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             this.GeneralConnect(context);
         }

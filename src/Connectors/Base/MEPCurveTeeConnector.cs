@@ -52,7 +52,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             connectingCurve.Connect<T>(branchCurve, context.Options, false);
         }
 
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             this.GeneralConnect(context);
         }

@@ -56,7 +56,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             coupledConnector2?.ConnectTo(context.Curve1.GetConnectorNearestToPoint(farPoint2));
         }
 
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             this.GeneralConnect(context);
         }

@@ -83,7 +83,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             branchCurve.Connect(bridgeCurve, context.Options);
         }
 
-        protected override void OvalMEPCurveConnector(MEPCurveConnectContext<T> context)
+        protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
         {
             this.GeneralConnect(context);
         }
