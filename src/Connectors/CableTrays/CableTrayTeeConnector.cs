@@ -41,15 +41,15 @@ namespace Braletor.Galrovio.Revit.Connectors.CableTrays
                 return;
             }
 
-            var nonAlignCableTray = cableTrays.FirstOrDefault(cableTray => (mainCableTrayPair.Item1.Id != cableTray.Id) && (mainCableTrayPair.Item2.Id != cableTray.Id));
-            if (mainCableTrayPair == null || nonAlignCableTray == null)
+            var branchCableTray = cableTrays.FirstOrDefault(cableTray => (mainCableTrayPair.Item1.Id != cableTray.Id) && (mainCableTrayPair.Item2.Id != cableTray.Id));
+            if (mainCableTrayPair == null || branchCableTray == null)
             {
                 return;
             }
 
-            var nonAlignConnector1 = mainCableTrayPair.Item1.GetConnectorNearestToPoint(context.Joint);
-            var nonAlignConnector2 = mainCableTrayPair.Item2.GetConnectorNearestToPoint(context.Joint);
-            var crossConnector = nonAlignCableTray.GetConnectorNearestToPoint(context.Joint);
+            var mainConnector1 = mainCableTrayPair.Item1.GetConnectorNearestToPoint(context.Joint);
+            var mainConnector2 = mainCableTrayPair.Item2.GetConnectorNearestToPoint(context.Joint);
+            var branchConnector = branchCableTray.GetConnectorNearestToPoint(context.Joint);
             // Only connectors in the cable tray and conduit domain are considered, so connectors
             // of other domains on the family are ignored.
             var teeConnectors = teeInstance.GetPhysicalConnectors(connector => connector.Domain == Domain.DomainCableTrayConduit).ToList();
@@ -62,8 +62,8 @@ namespace Braletor.Galrovio.Revit.Connectors.CableTrays
             }
 
             // The branch connector is the one whose origin matches neither main connector.
-            var crossTeeConnector = teeConnectors.FirstOrDefault(connector => (!mainTeeConnectorPair.Item1.Origin.IsAlmostEqualTo(connector.Origin)) && (!mainTeeConnectorPair.Item2.Origin.IsAlmostEqualTo(connector.Origin)));
-            if (mainTeeConnectorPair == null || crossTeeConnector == null)
+            var branchTeeConnector = teeConnectors.FirstOrDefault(connector => (!mainTeeConnectorPair.Item1.Origin.IsAlmostEqualTo(connector.Origin)) && (!mainTeeConnectorPair.Item2.Origin.IsAlmostEqualTo(connector.Origin)));
+            if (mainTeeConnectorPair == null || branchTeeConnector == null)
             {
                 return;
             }
@@ -71,80 +71,80 @@ namespace Braletor.Galrovio.Revit.Connectors.CableTrays
             // The first rotation turns the tee so its branch connector faces against the branch
             // tray's connector. The angle is measured to the reversed axis, so connectors that
             // already face each other give zero.
-            var rotateAngle1 = crossTeeConnector.CoordinateSystem.BasisZ.AngleTo(-crossConnector.CoordinateSystem.BasisZ);
-            var rotateDirect1 = crossTeeConnector.CoordinateSystem.BasisZ.CrossProduct(crossConnector.CoordinateSystem.BasisZ);
-            if (Math.Abs(rotateAngle1) > 1e-06)
+            var branchAngle = branchTeeConnector.CoordinateSystem.BasisZ.AngleTo(-branchConnector.CoordinateSystem.BasisZ);
+            var rotateAxis = branchTeeConnector.CoordinateSystem.BasisZ.CrossProduct(branchConnector.CoordinateSystem.BasisZ);
+            if (Math.Abs(branchAngle) > 1e-06)
             {
                 // When the two axes are parallel, for example at a half turn, the cross product is
                 // zero. The main run axis is then used as the rotation axis, and it stays
                 // perpendicular to the branch.
-                if (rotateDirect1.IsAlmostEqualTo(XYZ.Zero))
+                if (rotateAxis.IsAlmostEqualTo(XYZ.Zero))
                 {
-                    rotateDirect1 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ;
+                    rotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ;
                 }
 
-                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, rotateDirect1), -rotateAngle1);
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, rotateAxis), -branchAngle);
             }
 
             // The second rotation aligns the main run with the first main tray. It is skipped when
             // the rotation axis is zero, because a zero vector cannot define a rotation line.
-            var rotateAngle2 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.AngleTo(-nonAlignConnector1.CoordinateSystem.BasisZ);
-            var rotateDirect2 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.CrossProduct(nonAlignConnector1.CoordinateSystem.BasisZ);
-            if (Math.Abs(rotateAngle2) > 1e-06 && !rotateDirect2.IsAlmostEqualTo(XYZ.Zero))
+            var mainAngle = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.AngleTo(-mainConnector1.CoordinateSystem.BasisZ);
+            var mainRotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.CrossProduct(mainConnector1.CoordinateSystem.BasisZ);
+            if (Math.Abs(mainAngle) > 1e-06 && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
             {
-                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, rotateDirect2), -rotateAngle2);
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
             }
 
             // A tee connector whose axis equals the tray connector's axis points the same way, so
             // the opposite main connector is the one that faces that tray.
-            var nonAlignTeeConnector1 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.IsAlmostEqualTo(nonAlignConnector1.CoordinateSystem.BasisZ) ? mainTeeConnectorPair.Item2 : mainTeeConnectorPair.Item1;
-            var nonAlignTeeConnector2 = mainTeeConnectorPair.Item2.CoordinateSystem.BasisZ.IsAlmostEqualTo(nonAlignConnector2.CoordinateSystem.BasisZ) ? mainTeeConnectorPair.Item1 : mainTeeConnectorPair.Item2;
-            nonAlignConnector1.ConnectTo(nonAlignTeeConnector1);
+            var mainTeeConnector1 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.IsAlmostEqualTo(mainConnector1.CoordinateSystem.BasisZ) ? mainTeeConnectorPair.Item2 : mainTeeConnectorPair.Item1;
+            var mainTeeConnector2 = mainTeeConnectorPair.Item2.CoordinateSystem.BasisZ.IsAlmostEqualTo(mainConnector2.CoordinateSystem.BasisZ) ? mainTeeConnectorPair.Item1 : mainTeeConnectorPair.Item2;
+            mainConnector1.ConnectTo(mainTeeConnector1);
             
 
-            if (nonAlignTeeConnector1.Shape == ConnectorProfileType.Round)
+            if (mainTeeConnector1.Shape == ConnectorProfileType.Round)
             {
-                nonAlignTeeConnector1.Radius = nonAlignConnector1.Radius;
+                mainTeeConnector1.Radius = mainConnector1.Radius;
             }
-            else if (crossTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
+            else if (branchTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
             {
                 // When the branch axis is vertical, the tee's width and height run opposite to the
                 // tray's, so the two values are swapped.
-                nonAlignTeeConnector1.Width = nonAlignConnector1.Height;
-                nonAlignTeeConnector1.Height = nonAlignConnector1.Width;
+                mainTeeConnector1.Width = mainConnector1.Height;
+                mainTeeConnector1.Height = mainConnector1.Width;
             }
             else
             {
-                nonAlignTeeConnector1.Width = nonAlignConnector1.Width;
-                nonAlignTeeConnector1.Height = nonAlignConnector1.Height;
+                mainTeeConnector1.Width = mainConnector1.Width;
+                mainTeeConnector1.Height = mainConnector1.Height;
             }
 
-            nonAlignConnector2.ConnectTo(nonAlignTeeConnector2);
-            if (nonAlignTeeConnector2.Shape == ConnectorProfileType.Round)
+            mainConnector2.ConnectTo(mainTeeConnector2);
+            if (mainTeeConnector2.Shape == ConnectorProfileType.Round)
             {
-                nonAlignTeeConnector2.Radius = nonAlignConnector2.Radius;
+                mainTeeConnector2.Radius = mainConnector2.Radius;
             }
-            else if (crossTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
+            else if (branchTeeConnector.CoordinateSystem.BasisZ.IsParalleledWith(XYZ.BasisZ))
             {
-                nonAlignTeeConnector2.Width = nonAlignConnector2.Height;
-                nonAlignTeeConnector2.Height = nonAlignConnector2.Width;
+                mainTeeConnector2.Width = mainConnector2.Height;
+                mainTeeConnector2.Height = mainConnector2.Width;
             }
             else
             {
-                nonAlignTeeConnector2.Width = nonAlignConnector2.Width;
-                nonAlignTeeConnector2.Height = nonAlignConnector2.Height;
+                mainTeeConnector2.Width = mainConnector2.Width;
+                mainTeeConnector2.Height = mainConnector2.Height;
             }
 
             // The branch connector takes the tray's width and height directly, with no swap.
-            crossConnector.ConnectTo(crossTeeConnector);
-            if (crossTeeConnector.Shape == ConnectorProfileType.Round)
+            branchConnector.ConnectTo(branchTeeConnector);
+            if (branchTeeConnector.Shape == ConnectorProfileType.Round)
             {
-                crossTeeConnector.Radius = crossConnector.Radius;
+                branchTeeConnector.Radius = branchConnector.Radius;
             }
             else
             {
-                crossTeeConnector.Width = crossConnector.Width;
-                crossTeeConnector.Height = crossConnector.Height;
+                branchTeeConnector.Width = branchConnector.Width;
+                branchTeeConnector.Height = branchConnector.Height;
             }
         }
     }

@@ -25,10 +25,10 @@ namespace Braletor.Galrovio.Revit.Connectors.Conduits
             var curves = new[] { brokenCurve1, brokenCurve2, brokenCurve3 };
             // The through run is the first two segments whose lines are parallel. If no two are
             // parallel, nothing is connected.
-            var mainConduitPair = curves.FirstPairOrDefault((conduit1, conduit2) => conduit1.GetBaseCurve<Autodesk.Revit.DB.Line>()?.Direction.IsParalleledWith(conduit2.GetBaseCurve<Autodesk.Revit.DB.Line>().Direction) == true);
+            var mainConduitPair = curves.FirstPairOrDefault((conduit1, conduit2) => conduit1.GetBaseCurve<Line>()?.Direction.IsParalleledWith(conduit2.GetBaseCurve<Line>().Direction) == true);
             // The branch is whichever segment is not in the through pair, compared by element Id.
-            var branchConduit = curves.FirstOrDefault(cableTray =>
-                    mainConduitPair != null && mainConduitPair.Item1.Id != cableTray.Id && mainConduitPair.Item2.Id != cableTray.Id);
+            var branchConduit = curves.FirstOrDefault(conduit =>
+                    mainConduitPair != null && mainConduitPair.Item1.Id != conduit.Id && mainConduitPair.Item2.Id != conduit.Id);
 
             if (mainConduitPair == null || branchConduit == null)
             {

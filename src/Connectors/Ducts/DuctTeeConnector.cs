@@ -67,7 +67,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Ducts
                     rotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ;
                 }
 
-                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Autodesk.Revit.DB.Line.CreateUnbound(context.Joint, rotateAxis), -branchAngle);
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, rotateAxis), -branchAngle);
             }
 
             // 旋转使其基准线与主管一致
@@ -77,7 +77,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Ducts
             // The pairing below handles the reversed case.
             if (Math.Abs(mainAngle) > 1e-6 && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
             {
-                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Autodesk.Revit.DB.Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
+                ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
             }
 
             // An opening whose axis equals the duct end's axis points the same way, so it cannot
