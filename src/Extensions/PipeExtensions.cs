@@ -21,22 +21,22 @@ namespace Braletor.Galrovio.Revit.Extensions
             var innerDiameter = pipe.Diameter;
             try
             {
-                var innerAndOutterDiameterParameter = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
+                var outerDiameterParameter = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
                 
                 // 该族存在外径参数
-                if (innerAndOutterDiameterParameter != null && innerAndOutterDiameterParameter.HasValue &&
-                    innerAndOutterDiameterParameter.StorageType == StorageType.Double)
+                if (outerDiameterParameter != null && outerDiameterParameter.HasValue &&
+                    outerDiameterParameter.StorageType == StorageType.Double)
                 {
-                    return innerAndOutterDiameterParameter.AsDouble();
+                    return outerDiameterParameter.AsDouble();
                 }
 
                 // Falls back to the parameter looked up by the name "管段" when the built-in segment
                 // parameter is absent.
-                var pipeType = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM) ?? pipe.GetParameter("管段");
+                var segmentParameter = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM) ?? pipe.GetParameter("管段");
                 // 存在管段参数
-                if (pipeType != null && pipeType.HasValue && pipeType.StorageType == StorageType.ElementId)
+                if (segmentParameter != null && segmentParameter.HasValue && segmentParameter.StorageType == StorageType.ElementId)
                 {
-                    var segmentId = pipeType.AsElementId();
+                    var segmentId = segmentParameter.AsElementId();
                     if (segmentId != null && segmentId != ElementId.InvalidElementId)
                     {
                         if (pipe.Document?.GetElement(segmentId) is Segment segment)

@@ -35,9 +35,9 @@ namespace Braletor.Galrovio.Revit.Internal
         {
             // The nearest curve on the route is the parent of the new node; fittings pushed onto
             // the route are skipped.
-            Element previousCurveInfo = Route.FirstOrDefault(element => element is T);
+            Element previousCurve = Route.FirstOrDefault(element => element is T);
 
-            if (previousCurveInfo == null)
+            if (previousCurve == null)
             {
                 // Needs at least one curve on the route, so the root must be pushed before any
                 // child is added.
@@ -46,7 +46,7 @@ namespace Braletor.Galrovio.Revit.Internal
 
             // The first match in breadth-first order is used if the same curve appears more than
             // once.
-            var previousCurveNode = RootNode.BreadthFirstSearchForFirstOccurrence(node => node.Curve.Id == previousCurveInfo.Id);
+            var previousCurveNode = RootNode.BreadthFirstSearchForFirstOccurrence(node => node.Curve.Id == previousCurve.Id);
 
             previousCurveNode.AddCurve(curve);
         }

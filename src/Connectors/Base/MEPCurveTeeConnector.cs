@@ -102,9 +102,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                     brokenMEPCurves.Original.Connect<T>(brokenMEPCurves.Created, new MEPCurveConnectOptions(), false);
                     // Rejoining may remove either half, so whichever half still exists is used as
                     // the host for the takeoff.
-                    MEPCurve mEPCurve = (brokenMEPCurves.Original.Document.GetElement(brokenMEPCurves.Original.Id) as MEPCurve) ?? (brokenMEPCurves.Created.Document.GetElement(brokenMEPCurves.Created.Id) as MEPCurve);
+                    MEPCurve hostCurve = (brokenMEPCurves.Original.Document.GetElement(brokenMEPCurves.Original.Id) as MEPCurve) ?? (brokenMEPCurves.Created.Document.GetElement(brokenMEPCurves.Created.Id) as MEPCurve);
                     Connector connectorNearestToPoint = branchCurve.GetConnectorNearestToPoint(context.Joint);
-                    this.ActiveDocument.Create.NewTakeoffFitting(connectorNearestToPoint, mEPCurve);
+                    this.ActiveDocument.Create.NewTakeoffFitting(connectorNearestToPoint, hostCurve);
                 }
                 else
                 {

@@ -55,11 +55,11 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
             // True when exactly one foot lies on its run; when both miss, the branch falls back to
             // Curve1 and the main run to Curve2.
-            var isThinnerInLine1 = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false); //是否是细管在line1上
+            var isOneFootOnItsRun = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false);
 
-            var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1: context.Curve2 : context.Curve2;
-            var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
-            var thinnerCurve = isThinnerInLine1 ? branchCurve : context.ThinnerCurve;
+            var mainCurve = isOneFootOnItsRun ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1: context.Curve2 : context.Curve2;
+            var branchCurve = isOneFootOnItsRun ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
+            var thinnerCurve = isOneFootOnItsRun ? branchCurve : context.ThinnerCurve;
             var mainCurveLine = mainCurve.GetBaseCurve<Line>();
             var branchCurveLine = branchCurve.GetBaseCurve<Line>();
             var bridgeLine = this.GetBridgeCurveLine(mainCurveLine, branchCurveLine, context.Options.Angle);
@@ -71,7 +71,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, bridgeJoint1));
             // When neither foot lay on its run, the main run is trimmed to the bridge as well;
             // otherwise it stays whole and the bridge tees into it.
-            if (!isThinnerInLine1)
+            if (!isOneFootOnItsRun)
             {
                 var bridgeJoint2 = mainCurveLine.GetJointWith(bridgeLine);
                 var majorCurveJoint = commonPerpendicularLine.GetEndPoint(0).Farthest(mainCurveLine.GetEndPoint(0), mainCurveLine.GetEndPoint(1));
@@ -118,19 +118,19 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 var commonPerpendicularLine = context.Line1.GetCommonPerpendicularLineWith(context.Line2);
                 var joint1 = commonPerpendicularLine.GetJointWith(context.Line1);
                 var joint2 = commonPerpendicularLine.GetJointWith(context.Line2);
-                var isThinnerInLine1 = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false); //是否是细管在line1上
+                var isOneFootOnItsRun = context.Line1.ContainsPoint(joint1, true, false) ^ context.Line2.ContainsPoint(joint2, true, false);
 
-                var mainCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1 : context.Curve2 : context.Curve2;
-                var branchCurve = isThinnerInLine1 ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
-                var thinnerCurve = isThinnerInLine1 ? branchCurve : context.ThinnerCurve;
+                var mainCurve = isOneFootOnItsRun ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve1 : context.Curve2 : context.Curve2;
+                var branchCurve = isOneFootOnItsRun ? context.Line1.ContainsPoint(joint1, true, false) ? context.Curve2 : context.Curve1 : context.Curve1;
+                var thinnerCurve = isOneFootOnItsRun ? branchCurve : context.ThinnerCurve;
 
                 var mainCurveLine = mainCurve.GetBaseCurve<Line>();
                 var branchCurveLine = branchCurve.GetBaseCurve<Line>();
 
                 // The offset is the room a fitting needs, plus 0.01 of margin: elbow plus tee when
                 // one run keeps going through, otherwise two elbows.
-                var farestWidthOfElbow =
-                    (isThinnerInLine1
+                var fittingOffset =
+                    (isOneFootOnItsRun
                         ? this.GetBoundingWidthOfRightElbow(thinnerCurve, context.Options) + this.GetBoundingWidthOfRightTee(mainCurve, thinnerCurve, context.Options)
                         : 2 * this.GetBoundingWidthOfRightElbow(thinnerCurve, context.Options)) + 0.01;
 
@@ -146,9 +146,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 //主干管上离交点最远的端点
                 var mainCurveJoint = mainCurveJoint1.Farthest(mainCurveLine.GetEndPoint(0), mainCurveLine.GetEndPoint(1));
                 //将点投影到平面上
-                var faratestMainCurveJoint2 = joint1Plane.Project(branchCurveJoint);
+                var projectedBranchCurveJoint = joint1Plane.Project(branchCurveJoint);
                 //延长一段距离后再投影，保证主干管与竖直中线的交点可以到达主干管端面
-                var mainCurveOffsetDirection = (faratestMainCurveJoint2 - mainCurveLine.Project(faratestMainCurveJoint2, false)).Normalize() * farestWidthOfElbow;
+                var mainCurveOffsetDirection = (projectedBranchCurveJoint - mainCurveLine.Project(projectedBranchCurveJoint, false)).Normalize() * fittingOffset;
                 // The main line is moved sideways by that offset, toward the branch's far end as
                 // projected, so the bridge is built against the moved line.
                 var mainCurveOffsetTransform = Transform.CreateTranslation(mainCurveOffsetDirection);
@@ -160,8 +160,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 //因此在延长跨接管长度后，仍不需要重新计算细管长度
                 var bridgeCurveLine = this.GetBridgeCurveLine(newMajorCurveLine, branchCurveLine, context.Options.Angle);
 
-                var mainCurveJoint3 = bridgeCurveLine.GetJointWith(branchCurveLine);
-                var branchCurveJoint2 = bridgeCurveLine.GetJointWith(newMajorCurveLine);
+                var bridgeJointOnBranch = bridgeCurveLine.GetJointWith(branchCurveLine);
+                var bridgeJointOnOffsetMain = bridgeCurveLine.GetJointWith(newMajorCurveLine);
 
                 T teeBranch;
                 // When the runs are perpendicular, the branch of the tee drops straight from the
@@ -169,12 +169,12 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 if (XYZExtensions.IsPerpendicularWith(branchCurveLine.Direction, mainCurveLine.Direction))
                 {
                     //从跨接管与偏移主干管的交点到其在主干管上的投影点构造一条线
-                    var newLine = Line.CreateBound(mainCurveLine.Project(branchCurveJoint2, false), branchCurveJoint2);
+                    var newLine = Line.CreateBound(mainCurveLine.Project(bridgeJointOnOffsetMain, false), bridgeJointOnOffsetMain);
                     teeBranch = thinnerCurve.Copy().SetBaseLine(newLine);
-                    branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, mainCurveJoint3));
-                    if (!isThinnerInLine1)
+                    branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, bridgeJointOnBranch));
+                    if (!isOneFootOnItsRun)
                     {
-                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(branchCurveJoint2, false)));
+                        mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(bridgeJointOnOffsetMain, false)));
                     }
                 }
                 else
@@ -183,13 +183,13 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                     // When the runs are not perpendicular, the elbow vertex is moved along the
                     // branch by offset / sin(angle), so its sideways distance equals the offset;
                     // at 30 degrees that is twice the offset.
-                    var vertexOfElbow = mainCurveJoint3 + (branchCurveJoint - mainCurveJoint3).Normalize() * (farestWidthOfElbow / Math.Sin(angle));
+                    var vertexOfElbow = bridgeJointOnBranch + (branchCurveJoint - bridgeJointOnBranch).Normalize() * (fittingOffset / Math.Sin(angle));
                     // The tee branch runs back by exactly the offset vector, from the vertex
                     // toward the main run.
                     var newLine = Line.CreateBound(vertexOfElbow, vertexOfElbow.Add(mainCurveOffsetDirection.Negate()));
                     teeBranch = thinnerCurve.Copy().SetBaseLine(newLine);
                     branchCurve.SetBaseLine(Line.CreateBound(branchCurveJoint, vertexOfElbow));
-                    if (!isThinnerInLine1)
+                    if (!isOneFootOnItsRun)
                     {
                         mainCurve.SetBaseLine(Line.CreateBound(mainCurveJoint, mainCurveLine.Project(vertexOfElbow, false)));
                     }
@@ -326,16 +326,16 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 return commonPerpendicularLine.Extend(LineExtendPosition.Both, -0.01);
             }
 
-            var minorCurveJoin1 = commonPerpendicularLine.GetJointWith(majorCurveLine);
+            var majorCurveJoint = commonPerpendicularLine.GetJointWith(majorCurveLine);
 
-            var majorCurveDirection = minorCurveJoin1.Farthest(majorCurveLine.GetEndPoint(0), majorCurveLine.GetEndPoint(1)) - minorCurveJoin1;
-            var minorCurveJoin2 = commonPerpendicularLine.GetJointWith(minorCurveLine);
+            var majorCurveDirection = majorCurveJoint.Farthest(majorCurveLine.GetEndPoint(0), majorCurveLine.GetEndPoint(1)) - majorCurveJoint;
+            var minorCurveJoint = commonPerpendicularLine.GetJointWith(minorCurveLine);
 
-            var minorCurveOrigin = minorCurveJoin2.Nearest(minorCurveLine.GetEndPoint(0), minorCurveLine.GetEndPoint(1));
+            var minorCurveOrigin = minorCurveJoint.Nearest(minorCurveLine.GetEndPoint(0), minorCurveLine.GetEndPoint(1));
             var minorCurveDirection =
-                minorCurveJoin2.Farthest(minorCurveLine.GetEndPoint(0), minorCurveLine.GetEndPoint(1)) - minorCurveOrigin;
+                minorCurveJoint.Farthest(minorCurveLine.GetEndPoint(0), minorCurveLine.GetEndPoint(1)) - minorCurveOrigin;
 
-            var bridgeDirection = (minorCurveJoin2 - minorCurveJoin1);
+            var bridgeDirection = (minorCurveJoint - majorCurveJoint);
             // The main direction is turned around so that main × bridge points the same way as the
             // branch run; the rotation sign below depends on this.
             if (majorCurveDirection.CrossProduct(bridgeDirection).AngleTo(minorCurveDirection) > Math.PI / 2)
@@ -348,12 +348,12 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             var rotateTransform = Transform.CreateRotationAtPoint(
                 majorCurveDirection,
                 Math.PI / 2 - bridgeAngle,
-                minorCurveJoin1);
+                majorCurveJoint);
 
             var vectorOnMinorCurve = rotateTransform.OfVector(bridgeDirection);
             var bridgeLineProjectPlaneNormal = majorCurveDirection.CrossProduct(vectorOnMinorCurve);
             var bridgeLineProjectPlane = PlaneExtensions.Create(
-                minorCurveJoin1,
+                majorCurveJoint,
                 bridgeLineProjectPlaneNormal);
 
             // Where the plane of that slanted direction meets the branch run is the start of the
