@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
+using Braletor.Galrovio.Revit.Entities;
 
 namespace Braletor.Galrovio.Revit.Extensions
 {
@@ -83,7 +84,7 @@ namespace Braletor.Galrovio.Revit.Extensions
         {
             // Fixed absolute tolerance of 1e-6, which is too coarse for very small magnitudes and
             // too strict for very large ones.
-            return Math.Abs(doubleNumber - another) < 1e-6;
+            return Math.Abs(doubleNumber - another) < Constants.Tolerance;
         }
 
         /// <summary>

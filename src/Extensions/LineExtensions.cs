@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Enums;
 using Braletor.Galrovio.Revit.Exceptions;
 using System;
@@ -144,7 +145,7 @@ namespace Braletor.Galrovio.Revit.Extensions
 
         public static bool IsCoplanarWith(this Line line, Line another)
         {
-            const double fuzz = 1e-06;
+            const double fuzz = Constants.Tolerance;
             // The cross product is normal to the plane holding line and an end of another. Another
             // is coplanar when its direction is perpendicular to that normal within fuzz.
             return line.IsColinearWith(another)

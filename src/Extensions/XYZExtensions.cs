@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Braletor.Galrovio.Revit.Entities;
 
 namespace Braletor.Galrovio.Revit.Extensions
 {
@@ -30,7 +31,7 @@ namespace Braletor.Galrovio.Revit.Extensions
         /// <summary>
         /// Compares the raw dot product, so the tolerance scales with the vector lengths.
         /// </summary>
-        public static bool IsPerpendicularWith(this XYZ xyz, XYZ another, double tolerance = 1e-6)
+        public static bool IsPerpendicularWith(this XYZ xyz, XYZ another, double tolerance = Constants.Tolerance)
         {
             return System.Math.Abs(xyz.DotProduct(another)) < tolerance;
         }

@@ -52,13 +52,13 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             var isProjectPointInsideLine = context.Line2.ContainsPoint(projectPoint, true, true);
             // This offset is 0.01 back along the direction from joint 2. When the projection falls
             // on line 2, it is also shifted by the gap from the near end to the projection.
-            var vector1 = -context.DirectionFromJoint2 * 0.01;
+            var vector1 = -context.DirectionFromJoint2 * Constants.DistinctDistance;
             vector1 = isProjectPointInsideLine ? context.NearEndToJoint2 - projectPoint + vector1 : XYZ.Zero + vector1;
             var vector2 = (projectPoint - context.NearEndToJoint1).Normalize();
             // The start is pulled back along line 1 by the offset length divided by cos(angle).
             // Because the angle is acute, the cosine is positive. For example, an offset of 0.01
             // at 60° moves the start back by 0.02.
-            var line = Line.CreateBound(context.NearEndToJoint1 + vector2 * 0.01 - context.DirectionFromJoint1 * vector1.GetLength() / Math.Cos(context.Angle), projectPoint - vector2 * 0.01 + vector1);
+            var line = Line.CreateBound(context.NearEndToJoint1 + vector2 * Constants.DistinctDistance - context.DirectionFromJoint1 * vector1.GetLength() / Math.Cos(context.Angle), projectPoint - vector2 * Constants.DistinctDistance + vector1);
             var curve = context.ThinnerCurve.Copy().SetBaseLine(line);
             // The new segment is joined to both original curves, so each joint becomes a shallower
             // bend.
@@ -152,11 +152,11 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
             // The angle ranges are: (0, π/2) acute; (π/2, π) obtuse; anything else, including
             // values within 1e-6 of 0, π/2 or π, goes to the right-angle path.
-            if (context.Angle - 0 > 1e-06 && Math.PI / 2 - context.Angle > 1e-06)
+            if (context.Angle - 0 > Constants.Tolerance && Math.PI / 2 - context.Angle > Constants.Tolerance)
             {
                 AcuteElbowConnect(context);
             }
-            else if ((Math.PI - context.Angle) > 1e-06 && (context.Angle - Math.PI / 2) > 1e-06)
+            else if ((Math.PI - context.Angle) > Constants.Tolerance && (context.Angle - Math.PI / 2) > Constants.Tolerance)
             {
                 ObtuseElbowConnect(context);
             }

@@ -1,6 +1,7 @@
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB;
 using System;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Exceptions;
 using Braletor.Galrovio.Revit.Extensions;
 namespace Braletor.Galrovio.Revit.Connectors.Base
@@ -46,7 +47,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // Normal of the plane through start1 and both ends of Line2; tested against Z to keep
             // the offset in a horizontal or vertical plane.
             XYZ normal = toStart2.CrossProduct(toEnd2);
-            bool unsupportedPlane = !normal.IsParalleledWith(XYZ.BasisZ) && !normal.IsPerpendicularWith(XYZ.BasisZ, 1E-06);
+            bool unsupportedPlane = !normal.IsParalleledWith(XYZ.BasisZ) && !normal.IsPerpendicularWith(XYZ.BasisZ, Constants.Tolerance);
             bool result;
             if (unsupportedPlane)
             {
@@ -71,7 +72,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 double totalLength = context.Line1.Length + context.Line2.Length;
                 // Span at least the sum of both lengths (within 0.01) means the runs sit end to
                 // end without overlapping, leaving room for the offset piece.
-                bool longEnough = distance - totalLength >= -0.01;
+                bool longEnough = distance - totalLength >= -Constants.DistinctDistance;
                 if (longEnough)
                 {
                     result = true;
@@ -91,7 +92,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                         // Allowance grows with the perpendicular gap times the slope, e.g. a gap
                         // of 2 at slope 0.05 relaxes the test by 0.1.
                         double allowance = farPoint2.DistanceTo(projected) * slope;
-                        result = (distance - totalLength >= -0.01 - allowance);
+                        result = (distance - totalLength >= -Constants.DistinctDistance - allowance);
                     }
                 }
             }

@@ -42,9 +42,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             XYZ branchEnd = (context.IsJointOnLine1 ? context.Line2 : context.Line1).GetEndPointNearestToPoint(context.Joint);
             // Nudging the branch end 0.01 towards the joint and shortening the new segment 0.01 at
             // both ends leaves room so it does not coincide with existing endpoints.
-            branchEnd += (context.Joint - branchEnd).Normalize() * 0.01;
+            branchEnd += (context.Joint - branchEnd).Normalize() * Constants.DistinctDistance;
             XYZ projectedPoint = line.Project(branchEnd).XYZPoint;
-            Line geom = Line.CreateBound(branchEnd, projectedPoint).Extend(LineExtendPosition.Both, -0.01);
+            Line geom = Line.CreateBound(branchEnd, projectedPoint).Extend(LineExtendPosition.Both, -Constants.DistinctDistance);
             // A copy of the branch is laid from the branch end squarely onto the main run and then
             // joined to both.
             T connectingCurve = branchCurve.Copy(false).SetBaseLine(geom, false);
@@ -131,7 +131,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             bool notTee = !(context.IsJointOnLine1 ^ context.IsJointOnLine2);
             if (!notTee)
             {
-                bool notPerpendicular = !context.Line1.Direction.IsPerpendicularWith(context.Line2.Direction, 1E-06);
+                bool notPerpendicular = !context.Line1.Direction.IsPerpendicularWith(context.Line2.Direction, Constants.Tolerance);
                 if (notPerpendicular)
                 {
                     this.NonPerpendicularTeeConnect(context);

@@ -103,7 +103,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         private void GeneralConnect(MEPCurveConnectContext<T> context)
         {
             // Any width or height difference beyond 1E-06 needs a reducer; equal sizes are merged.
-            bool sizeDiffers = Math.Abs(context.Curve1.GetWidth() - context.Curve2.GetWidth()) > 1E-06 || Math.Abs(context.Curve1.GetHeight() - context.Curve2.GetHeight()) > 1E-06;
+            bool sizeDiffers = Math.Abs(context.Curve1.GetWidth() - context.Curve2.GetWidth()) > Constants.Tolerance || Math.Abs(context.Curve1.GetHeight() - context.Curve2.GetHeight()) > Constants.Tolerance;
             if (sizeDiffers)
             {
                 this.TransitionConnect(context);

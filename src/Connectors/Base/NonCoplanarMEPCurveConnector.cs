@@ -6,6 +6,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Enums;
 using Braletor.Galrovio.Revit.Exceptions;
 using Braletor.Galrovio.Revit.Extensions;
@@ -45,7 +46,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             {
                 // The negative extension shortens the segment by 0.01 at each end, so it stops
                 // short of both run axes instead of touching them.
-                var line = commonPerpendicularLine.Extend(LineExtendPosition.Both, -0.01);
+                var line = commonPerpendicularLine.Extend(LineExtendPosition.Both, -Constants.DistinctDistance);
                 var teeBranch = context.ThinnerCurve.Copy().SetBaseLine(line);
                 teeBranch.Connect(context.Curve1, context.Options);
                 teeBranch.Connect(context.Curve2, context.Options);
@@ -132,7 +133,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 var fittingOffset =
                     (isOneFootOnItsRun
                         ? this.GetBoundingWidthOfRightElbow(thinnerCurve, context.Options) + this.GetBoundingWidthOfRightTee(mainCurve, thinnerCurve, context.Options)
-                        : 2 * this.GetBoundingWidthOfRightElbow(thinnerCurve, context.Options)) + 0.01;
+                        : 2 * this.GetBoundingWidthOfRightElbow(thinnerCurve, context.Options)) + Constants.DistinctDistance;
 
                 //主干管与竖直中线的交点
                 var mainCurveJoint1 = mainCurveLine.GetJointWith(commonPerpendicularLine);
@@ -323,7 +324,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // each end.
             if (bridgeAngle.IsEqualTo(Math.PI / 2))
             {
-                return commonPerpendicularLine.Extend(LineExtendPosition.Both, -0.01);
+                return commonPerpendicularLine.Extend(LineExtendPosition.Both, -Constants.DistinctDistance);
             }
 
             var majorCurveJoint = commonPerpendicularLine.GetJointWith(majorCurveLine);

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Braletor.Galrovio.Revit.Connectors.Base;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Tools.Extensions;
 using System;
@@ -73,7 +74,7 @@ namespace Braletor.Galrovio.Revit.Connectors.CableTrays
             // already face each other give zero.
             var branchAngle = branchTeeConnector.CoordinateSystem.BasisZ.AngleTo(-branchConnector.CoordinateSystem.BasisZ);
             var rotateAxis = branchTeeConnector.CoordinateSystem.BasisZ.CrossProduct(branchConnector.CoordinateSystem.BasisZ);
-            if (Math.Abs(branchAngle) > 1e-06)
+            if (Math.Abs(branchAngle) > Constants.Tolerance)
             {
                 // When the two axes are parallel, for example at a half turn, the cross product is
                 // zero. The main run axis is then used as the rotation axis, and it stays
@@ -90,7 +91,7 @@ namespace Braletor.Galrovio.Revit.Connectors.CableTrays
             // the rotation axis is zero, because a zero vector cannot define a rotation line.
             var mainAngle = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.AngleTo(-mainConnector1.CoordinateSystem.BasisZ);
             var mainRotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.CrossProduct(mainConnector1.CoordinateSystem.BasisZ);
-            if (Math.Abs(mainAngle) > 1e-06 && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
+            if (Math.Abs(mainAngle) > Constants.Tolerance && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
             {
                 ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
             }

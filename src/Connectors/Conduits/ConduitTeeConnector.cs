@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Braletor.Galrovio.Revit.Connectors.Base;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Tools.Extensions;
 
@@ -59,7 +60,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Conduits
             var rotateAxis = branchTeeConnector.CoordinateSystem.BasisZ.CrossProduct(branchConnector.CoordinateSystem.BasisZ);
 
             // Branches already aligned within 1e-6 rad are left unrotated.
-            if (Math.Abs(branchAngle) > 1e-6)
+            if (Math.Abs(branchAngle) > Constants.Tolerance)
             {
                 // Opposed axes give a zero cross product with a 180° angle. Turning about the
                 // through axis keeps the run line in place while flipping the branch.
@@ -76,7 +77,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Conduits
             var mainRotateAxis = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.CrossProduct(mainConnector1.CoordinateSystem.BasisZ);
             // A zero axis means the through openings already lie along the run, either way round.
             // The pairing below handles the reversed case.
-            if (Math.Abs(mainAngle) > 1e-6 && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
+            if (Math.Abs(mainAngle) > Constants.Tolerance && !mainRotateAxis.IsAlmostEqualTo(XYZ.Zero))
             {
                 ElementTransformUtils.RotateElement(brokenCurve1.Document, teeInstance.Id, Line.CreateUnbound(context.Joint, mainRotateAxis), -mainAngle);
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Exceptions;
 using Braletor.Galrovio.Revit.Extensions;
 using Braletor.Galrovio.Revit.Options;
@@ -76,7 +77,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Pipes
                                                                                                     .BasisZ);
             // First turn the tee so its branch outlet faces the branch pipe; 1E-6 radians counts
             // as already aligned.
-            if (Math.Abs(angleOfExtraTeeConnectorToBranchPipeConnector) > 1E-6)
+            if (Math.Abs(angleOfExtraTeeConnectorToBranchPipeConnector) > Constants.Tolerance)
             {
                 // A zero cross product means the axes are opposite (about 180 degrees); turning
                 // about the run axis still swings the outlet round.
@@ -107,7 +108,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Pipes
                                                                                                     .BasisZ);
             // Unlike the branch step, a parallel cross product here is skipped: the run axes are
             // then already collinear, just possibly reversed.
-            if (Math.Abs(angleOfMainTeeConnectorToMainPipeConnector1) > 1E-6 &&
+            if (Math.Abs(angleOfMainTeeConnectorToMainPipeConnector1) > Constants.Tolerance &&
                 !mainTeeConnectorToMainPipeConnector1CrossProduct.IsAlmostEqualTo(XYZ.Zero))
             {
                 ElementTransformUtils.RotateElement(brokenCurve1.Document

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Extensions;
 using System;
 using System.Collections.Generic;
@@ -29,7 +30,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                     var pNormal = p.GetFaceNormal();
                     // The 1e-6 tolerance matches the upward filter. Faces whose normal Z lies
                     // within ±1e-6 count as neither upward nor downward.
-                    return pNormal.Z < -1e-6;
+                    return pNormal.Z < -Constants.Tolerance;
                 });
             }
             catch (Exception)
@@ -154,7 +155,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                     var pNormal = p.GetFaceNormal();
                     // A positive Z beyond the 1e-6 tolerance marks an upward face, such as the top
                     // of a floor.
-                    return pNormal.Z > 1e-6;
+                    return pNormal.Z > Constants.Tolerance;
                 });
             }
             catch (Exception)
