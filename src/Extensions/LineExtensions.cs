@@ -39,7 +39,6 @@ namespace Braletor.Galrovio.Revit.Extensions
             {
                 XYZ point0 = line.GetEndPoint(0);
                 XYZ point1 = line.GetEndPoint(1);
-                XYZ point = point0;
                 // Each offset points away from the opposite end, so a positive length lengthens
                 // the segment. For example, (0,0,0)-(10,0,0) extended at Start by 2 becomes
                 // (-2,0,0)-(10,0,0).
@@ -49,7 +48,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                 XYZ endPointOffset = position == LineExtendPosition.Both
                     || position == LineExtendPosition.End
                     ? ((point1 - point0).Normalize() * length) : XYZ.Zero;
-                return Line.CreateBound(point + startPointOffset, point1 + endPointOffset);
+                return Line.CreateBound(point0 + startPointOffset, point1 + endPointOffset);
             }
 
             // An unbound line has no ends to move and is returned unchanged.

@@ -58,7 +58,7 @@ namespace Braletor.Galrovio.Revit.Extensions
 
             translation = translation ?? XYZ.Zero;
             // CopyElement returns the new ids; the first is taken as the copy.
-            return ElementTransformUtils.CopyElement(curve.Document, curve.Id, translation).ElementAt(0).ToElement<MEPCurve>(curve.Document) as T;
+            return ElementTransformUtils.CopyElement(curve.Document, curve.Id, translation).ElementAt(0).ToElement<T>(curve.Document);
         }
 
         #endregion
@@ -285,8 +285,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                     throw new ArgumentException("Two curves must be the same type");
                 }
 
-                var t = curve.GetType();
-                return Activator.CreateInstance(typeof(MEPCurveConnectContext<>).MakeGenericType(t), curve, another, options) as MEPCurveConnectContext;
+                return Activator.CreateInstance(typeof(MEPCurveConnectContext<>).MakeGenericType(curve.GetType()), curve, another, options) as MEPCurveConnectContext;
             }
             catch (Exception)
             {

@@ -60,13 +60,6 @@ namespace Braletor.Galrovio.Revit.Internal
 
             // SkipWhile removes only leading entries equal to curve, meaning the newest ones on
             // the stack.
-            var visitRouteIdArray = Route
-                                    .ToArray()
-                                    .SkipWhile(e => e.Id == curve.Id)
-                                    .Where(e => e is T)
-                                    .Select(e => e.Id.IntegerValue)
-                                    .ToArray();
-
             var elementIds = Route
                              .ToArray()
                              .SkipWhile(e => e.Id == curve.Id)

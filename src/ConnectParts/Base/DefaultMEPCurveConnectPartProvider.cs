@@ -71,7 +71,7 @@ namespace Braletor.Galrovio.Revit.ConnectParts.Base
                             : groupType == RoutingPreferenceRuleGroupType.Crosses
                                 ? type.Cross
                                 : groupType == RoutingPreferenceRuleGroupType.Transitions ? type.Transition
-                                : groupType == RoutingPreferenceRuleGroupType.Unions ? type.Union : (FamilySymbol) null
+                                : groupType == RoutingPreferenceRuleGroupType.Unions ? type.Union : null
                 : connectPart;
         }
     }

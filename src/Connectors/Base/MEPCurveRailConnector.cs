@@ -55,16 +55,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             }
             else
             {
-                XYZ farPoint1 = start2.Farthest(new XYZ[]
-                {
-                    start1,
-                    end1
-                });
-                XYZ farPoint2 = start1.Farthest(new XYZ[]
-                {
-                    start2,
-                    end2
-                });
+                XYZ farPoint1 = start2.Farthest(start1, end1);
+                XYZ farPoint2 = start1.Farthest(start2, end2);
                 // The overall span is measured from the far end of Line1 to the far end of Line2
                 // projected onto Line1's unbounded line.
                 XYZ projected = context.Line1.Project(farPoint2, false);
@@ -109,43 +101,26 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 XYZ start2 = context.Line2.GetEndPoint(0);
                 XYZ end2 = context.Line2.GetEndPoint(1);
                 // The end of Line2 nearer Line1's start is where the connecting piece begins.
-                XYZ nearestPoint = start1.Nearest(new XYZ[]
-                {
-                    start2,
-                    end2
-                });
+                XYZ nearestPoint = start1.Nearest(start2, end2);
                 T copy = context.ThinnerCurve.Copy(false);
                 Line line = copy.GetBaseCurve<Line>();
                 XYZ anchor;
                 // The copy is moved so that one of its ends lands on nearestPoint; if the point
                 // already lies on it, its far end is chosen so the copy slides past.
-                bool contains = line.ContainsPoint(nearestPoint, true, true);
-                if (contains)
+                if (line.ContainsPoint(nearestPoint, true, true))
                 {
-                    anchor = nearestPoint.Farthest(new XYZ[]
-                    {
-                        line.GetEndPoint(0),
-                        line.GetEndPoint(1)
-                    });
+                    anchor = nearestPoint.Farthest(line.GetEndPoint(0), line.GetEndPoint(1));
                 }
                 else
                 {
-                    anchor = nearestPoint.Nearest(new XYZ[]
-                    {
-                        line.GetEndPoint(0),
-                        line.GetEndPoint(1)
-                    });
+                    anchor = nearestPoint.Nearest(line.GetEndPoint(0), line.GetEndPoint(1));
                 }
                 XYZ offset = nearestPoint - anchor;
                 ElementTransformUtils.MoveElement(copy.Document, copy.Id, offset);
                 // Base curve is re-read because moving the element does not update the earlier
                 // Line.
                 line = copy.GetBaseCurve<Line>();
-                XYZ toFarEnd = nearestPoint.Farthest(new XYZ[]
-                {
-                    line.GetEndPoint(0),
-                    line.GetEndPoint(1)
-                }) - nearestPoint;
+                XYZ toFarEnd = nearestPoint.Farthest(line.GetEndPoint(0), line.GetEndPoint(1)) - nearestPoint;
                 XYZ toLine1 = context.Line1.Project(nearestPoint, false) - nearestPoint;
                 // Rotation axis is perpendicular to both the copy's direction and the gap towards
                 // Line1, so the copy tilts within the plane of the two runs.
@@ -155,15 +130,11 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 // Trim the copy to run from Line2's near end to where it meets Curve1, then cut
                 // Curve1 back to that same point so both meet there.
                 copy.SetBaseLine(Line.CreateBound(nearestPoint, joint), false);
-                context.Curve1.SetBaseLine(Line.CreateBound(nearestPoint.Farthest(new XYZ[]
-                {
-                    context.Line1.GetEndPoint(0),
-                    context.Line1.GetEndPoint(1)
-                }), joint), false);
+                context.Curve1.SetBaseLine(Line.CreateBound(nearestPoint.Farthest(context.Line1.GetEndPoint(0), context.Line1.GetEndPoint(1)), joint), false);
                 // Fittings are added only after both curves have been reshaped, so each connection
                 // sees the final geometry.
-                copy.Connect<T>(context.Curve1, context.Options, false);
-                copy.Connect<T>(context.Curve2, context.Options, false);
+                copy.Connect(context.Curve1, context.Options, false);
+                copy.Connect(context.Curve2, context.Options, false);
             }
             catch (System.Exception)
             {

@@ -18,15 +18,14 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
     {
         public override bool CanConnect(MEPCurveConnectContext<T> context)
         {
-            return base.CanConnect(context) && MEPCurveTeeConnector<T>.CanTeeConnect(context);
+            return base.CanConnect(context) && CanTeeConnect(context);
         }
 
         private static bool CanTeeConnect(MEPCurveConnectContext<T> context)
         {
-            bool noJoint = context.Joint == null;
             // XOR rejects both the case where the joint is on neither run and where it lies on
             // both, which is a corner rather than a tee.
-            return !noJoint && (context.IsJointOnLine1 ^ context.IsJointOnLine2);
+            return context.Joint != null && (context.IsJointOnLine1 ^ context.IsJointOnLine2);
         }
 
         protected override void EllipseMEPCurveConnect(MEPCurveConnectContext<T> context)
@@ -48,8 +47,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // A copy of the branch is laid from the branch end squarely onto the main run and then
             // joined to both.
             T connectingCurve = branchCurve.Copy(false).SetBaseLine(geom, false);
-            connectingCurve.Connect<T>(mainCurve, context.Options, false);
-            connectingCurve.Connect<T>(branchCurve, context.Options, false);
+            connectingCurve.Connect(mainCurve, context.Options, false);
+            connectingCurve.Connect(branchCurve, context.Options, false);
         }
 
         protected override void OvalMEPCurveConnect(MEPCurveConnectContext<T> context)
@@ -66,10 +65,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 T branchCurve = context.IsJointOnLine1 ? context.Curve2 : context.Curve1;
                 // The main run is split at the joint, so the tee has two main-run halves plus the
                 // branch.
-                BrokenMEPCurves<T> brokenMEPCurves = mainCurve.BreakAt<T>(context.Joint, new BreakMEPCurveOptions(), false);
+                BrokenMEPCurves<T> brokenMEPCurves = mainCurve.BreakAt(context.Joint, new BreakMEPCurveOptions(), false);
                 FamilySymbol tee = ConnectPartProvider.GetTee(brokenMEPCurves.Original, brokenMEPCurves.Created, branchCurve, context.Options);
-                bool noTee = tee == null;
-                if (noTee)
+                if (tee == null)
                 {
                     throw new InvalidOperationException("Default tee not set to create the connection");
                 }
@@ -77,8 +75,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                 FamilyInstance fi = this.ActiveDocument.Create.NewFamilyInstance(context.Joint, tee, level, StructuralType.NonStructural);
                 // When the main run has a reference level, the instance elevation is set relative
                 // to that level so the tee sits at the joint height.
-                bool hasLevel = level != null;
-                if (hasLevel)
+                if (level != null)
                 {
                     Parameter parameter = fi.get_Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
                     parameter?.Set(context.Joint.Z - level.ProjectElevation);
@@ -94,12 +91,12 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
                     // A default fitting with only two connectors is treated as a takeoff: the
                     // placed instance is discarded, the split halves are rejoined, and a takeoff
                     // is made on the main run.
-                    isTakeoff = (connectors.Count<Connector>() == 2);
+                    isTakeoff = (connectors.Count() == 2);
                 }
                 if (isTakeoff)
                 {
                     fi.Document?.Delete(fi.Id);
-                    brokenMEPCurves.Original.Connect<T>(brokenMEPCurves.Created, new MEPCurveConnectOptions(), false);
+                    brokenMEPCurves.Original.Connect(brokenMEPCurves.Created, new MEPCurveConnectOptions(), false);
                     // Rejoining may remove either half, so whichever half still exists is used as
                     // the host for the takeoff.
                     MEPCurve hostCurve = (brokenMEPCurves.Original.Document.GetElement(brokenMEPCurves.Original.Id) as MEPCurve) ?? (brokenMEPCurves.Created.Document.GetElement(brokenMEPCurves.Created.Id) as MEPCurve);
@@ -128,11 +125,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         {
             // Redundant with CanTeeConnect, but it keeps this path from running when the joint is
             // not on exactly one run.
-            bool notTee = !(context.IsJointOnLine1 ^ context.IsJointOnLine2);
-            if (!notTee)
+            if (context.IsJointOnLine1 ^ context.IsJointOnLine2)
             {
-                bool notPerpendicular = !context.Line1.Direction.IsPerpendicularWith(context.Line2.Direction, Constants.Tolerance);
-                if (notPerpendicular)
+                if (!context.Line1.Direction.IsPerpendicularWith(context.Line2.Direction, Constants.Tolerance))
                 {
                     this.NonPerpendicularTeeConnect(context);
                 }

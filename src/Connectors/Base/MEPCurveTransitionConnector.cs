@@ -30,16 +30,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             XYZ end1 = context.Line1.GetEndPoint(1);
             XYZ start2 = context.Line2.GetEndPoint(0);
             XYZ end2 = context.Line2.GetEndPoint(1);
-            XYZ farPoint1 = start2.Farthest(new XYZ[]
-            {
-                start1,
-                end1
-            });
-            XYZ farPoint2 = start1.Farthest(new XYZ[]
-            {
-                start2,
-                end2
-            });
+            XYZ farPoint1 = start2.Farthest(start1, end1);
+            XYZ farPoint2 = start1.Farthest(start2, end2);
             // The outer connectors' existing neighbours are remembered and detached before Curve2
             // is deleted, then reattached to the extended Curve1.
             Connector connectorNearestToPoint = context.Curve1.GetConnectorNearestToPoint(farPoint1);
@@ -73,22 +65,13 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             XYZ end1 = context.Line1.GetEndPoint(1);
             XYZ start2 = context.Line2.GetEndPoint(0);
             XYZ end2 = context.Line2.GetEndPoint(1);
-            XYZ nearPoint1 = start2.Nearest(new XYZ[]
-            {
-                start1,
-                end1
-            });
-            XYZ nearPoint2 = start1.Nearest(new XYZ[]
-            {
-                start2,
-                end2
-            });
+            XYZ nearPoint1 = start2.Nearest(start1, end1);
+            XYZ nearPoint2 = start1.Nearest(start2, end2);
             try
             {
                 // The transition fitting is created only when a default transition is set; a
                 // missing default surfaces as the translated message.
-                bool noTransition = ConnectPartProvider.GetTransition(context.Curve1, context.Curve2, context.Options) == null;
-                if (noTransition)
+                if (ConnectPartProvider.GetTransition(context.Curve1, context.Curve2, context.Options) == null)
                 {
                     throw new InvalidOperationException("Default transition not set to create the connection");
                 }

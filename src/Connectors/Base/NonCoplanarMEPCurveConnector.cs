@@ -361,8 +361,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             // bridge; its end is that point projected onto the main run.
             var bridgeLineStartPoint = bridgeLineProjectPlane.Intersect(minorCurveLine);
 
-            var line = Line.CreateBound(majorCurveLine.Project(bridgeLineStartPoint, false), bridgeLineStartPoint);
-            return line;
+            return Line.CreateBound(majorCurveLine.Project(bridgeLineStartPoint, false), bridgeLineStartPoint);
         }
 
         #endregion

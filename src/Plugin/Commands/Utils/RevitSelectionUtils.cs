@@ -333,7 +333,7 @@ namespace Braletor.Galrovio.Revit.Plugin.Commands.Utils
                 // linked model's coordinates.
                 // Every corner is mapped, and the outline runs from the smallest to the largest
                 // mapped coordinate on each axis, so a turned link does not invert it.
-                var transform = ((Instance) revitLinkInstance).GetTotalTransform().Inverse;
+                var transform = revitLinkInstance.GetTotalTransform().Inverse;
                 var (min, max) = (displayOutline.MinimumPoint, displayOutline.MaximumPoint);
                 var corners = (from x in new[] { min.X, max.X } from y in new[] { min.Y, max.Y } from z in new[] { min.Z, max.Z }
                                select transform.OfPoint(new XYZ(x, y, z))).ToList();
