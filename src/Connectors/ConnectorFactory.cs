@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Braletor.Galrovio.Revit.Entities;
 using Braletor.Galrovio.Revit.Interfaces;
 using Braletor.Galrovio.Tools.Extensions;
 using Braletor.Galrovio.Tools.Logger;
@@ -63,7 +64,7 @@ namespace Braletor.Galrovio.Revit.Connectors
                 if (connector == null)
                 {
                     // Thrown inside the try, so this is logged and then rethrown to the caller.
-                    throw new NotImplementedException("No connector is found for the given context");
+                    throw new NotImplementedException(ExceptionMessages.NotImplementationConnectionExceptionMessage);
                 }
 
                 connector.Connect(context);

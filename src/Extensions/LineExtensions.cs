@@ -187,8 +187,8 @@ namespace Braletor.Galrovio.Revit.Extensions
         }
 
         [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException),
-            "New parameterization made the curve length too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).  ",
-            "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
+            ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage2,
+            ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
         public static void TemporaryUnbound(this Line line, Action<Line> action)
         {
             // Unbinding changes the caller's line in place. The end parameters are saved first so
@@ -218,8 +218,8 @@ namespace Braletor.Galrovio.Revit.Extensions
         }
 
         [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException),
-            "New parameterization made the curve length too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).  ",
-            "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
+            ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage2,
+            ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
         public static T TemporaryUnbound<T>(this Line line, Func<Line, T> func)
         {
             // Same save and restore as the Action overload. A null func returns default(T), but

@@ -157,8 +157,8 @@ namespace Braletor.Galrovio.Revit.Extensions
         /// <param name="transaction">是否使用事务</param>
         /// <returns></returns>
         [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.ArgumentsInconsistentException),
-            "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).\r\nParameter name: endpoints",
-            "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
+            ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage,
+            ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
         public static BrokenMEPCurves<T> BreakAt<T>(this T curve, XYZ point, BreakMEPCurveOptions options, bool transaction = false) where T : MEPCurve
         {
             try
@@ -210,7 +210,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                 // can be at most twice the distance from point to the nearer end.
                 if (new List<XYZ> { breakPoint1, breakPoint2 }.Any(b => !line.ContainsPoint(b, true, true)))
                 {
-                    throw new Exception("The reserved space is out of the curve.");
+                    throw new Exception(ExceptionMessages.ReservedSpaceOutOfCurveExceptionMessage);
                 }
 
                 // 两个断点重合
@@ -272,8 +272,8 @@ namespace Braletor.Galrovio.Revit.Extensions
         /// <param name="options"></param>
         /// <returns></returns>
         [TaskDialogTranslationExceptionHandler(typeof(ArgumentException),
-            "Two curves must be the same type",
-            "管线必须是相同类型")]
+            ExceptionMessages.CurvesTypeInconsistentException,
+            ExceptionTranslations.CurvesTypeInconsistentExceptionTranslation)]
         private static MEPCurveConnectContext Create(MEPCurve curve, MEPCurve another, MEPCurveConnectOptions options)
         {
             try
@@ -282,7 +282,7 @@ namespace Braletor.Galrovio.Revit.Extensions
                 // as the generic type closed over that type.
                 if (curve.GetType() != another.GetType())
                 {
-                    throw new ArgumentException("Two curves must be the same type");
+                    throw new ArgumentException(ExceptionMessages.CurvesTypeInconsistentException);
                 }
 
                 return Activator.CreateInstance(typeof(MEPCurveConnectContext<>).MakeGenericType(curve.GetType()), curve, another, options) as MEPCurveConnectContext;

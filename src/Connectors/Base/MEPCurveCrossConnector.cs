@@ -102,7 +102,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         /// The attribute turns this exception into a translated dialog message, so the thrown text
         /// must match the first string exactly.
         /// </summary>
-        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "No cross loaded to create the connection", "没有设置默认四通,无法完成连接")]
+        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "No cross loaded to create the connection", ExceptionTranslations.DefaultCrossNotSetExceptionTranslation)]
         private void BuiltInCrossConnect(T curve1, T curve2, T curve3, T curve4, MEPCurveConnectContext<T> context)
         {
             try

@@ -115,9 +115,9 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         /// Revit内置的弯头连接逻辑。
         /// </summary>
         /// <param name="context">管线连接上下文</param>
-        [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException), "Fitting cannot be created between the input connectors because the angle between them is too small or too large.", "无法创建弯头连接，请调整连接点或者管道之间的间隔，然后重试")]
-        [TaskDialogTranslationExceptionHandler(typeof(ArgumentsInconsistentException), "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).\r\nParameter name: endpoints", "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
-        [TaskDialogTranslationExceptionHandler(typeof(System.InvalidOperationException), "No elbow loaded to create the connection", "没有设置默认弯头,无法完成连接")]
+        [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException), ExceptionMessages.AngleTooSmallOrTooLargeForFittingToCreateExceptionMessage, ExceptionTranslations.ElbowFittingFailedExceptionTranslation)]
+        [TaskDialogTranslationExceptionHandler(typeof(ArgumentsInconsistentException), ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage, ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
+        [TaskDialogTranslationExceptionHandler(typeof(System.InvalidOperationException), "No elbow loaded to create the connection", ExceptionTranslations.DefaultElbowNotSetExceptionTranslation)]
         private void BuiltInElbowConnect(MEPCurveConnectContext<T> context)
         {
             try

@@ -91,8 +91,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             return result;
         }
 
-        [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException), "Fitting cannot be created between the input connectors because the angle between them is too small or too large.", "无法创建弯头连接，请调整连接点或者管道之间的间隔，然后重试")]
-        [TaskDialogTranslationExceptionHandler(typeof(ArgumentsInconsistentException), "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).\r\nParameter name: endpoints", "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
+        [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.InvalidOperationException), ExceptionMessages.AngleTooSmallOrTooLargeForFittingToCreateExceptionMessage, ExceptionTranslations.ElbowFittingFailedExceptionTranslation)]
+        [TaskDialogTranslationExceptionHandler(typeof(ArgumentsInconsistentException), ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage, ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
         private void GeneralConnect(MEPCurveConnectContext<T> context)
         {
             try

@@ -56,7 +56,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             this.GeneralConnect(context);
         }
 
-        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "Default tee not set to create the connection", "没有设置默认三通,无法完成连接")]
+        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "Default tee not set to create the connection", ExceptionTranslations.DefaultTeeNotSetExceptionTranslation)]
         protected virtual void PerpendicularTeeConnect(MEPCurveConnectContext<T> context)
         {
             try

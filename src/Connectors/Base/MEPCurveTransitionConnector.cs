@@ -58,7 +58,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             this.GeneralConnect(context);
         }
 
-        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "Default transition not set to create the connection", "没有设置默认变径管,无法完成连接")]
+        [TaskDialogTranslationExceptionHandler(typeof(InvalidOperationException), "Default transition not set to create the connection", ExceptionTranslations.DefaultTransitionNotSetExceptionTranslation)]
         protected virtual void TransitionConnect(MEPCurveConnectContext<T> context)
         {
             XYZ start1 = context.Line1.GetEndPoint(0);

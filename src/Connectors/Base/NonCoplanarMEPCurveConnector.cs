@@ -110,8 +110,8 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
         }
 
         [TaskDialogTranslationExceptionHandler(typeof(Autodesk.Revit.Exceptions.ArgumentsInconsistentException),
-            "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).\r\nParameter name: endpoints",
-            "出现过短管线，请调整管线长度、位置或重新设置参数，然后重试")]
+            ExceptionMessages.CurveLengthTooSmallForToleranceExceptionMessage,
+            ExceptionTranslations.CurveLengthTooSmallExceptionTranslation)]
         private void GeneralConnect(MEPCurveConnectContext<T> context)
         {
             try
@@ -207,7 +207,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             }
         }
 
-        [TaskDialogTranslationExceptionHandler(typeof(Exception), "Fail to get a valid elbow", "没有找到合适的弯头")]
+        [TaskDialogTranslationExceptionHandler(typeof(Exception), ExceptionMessages.FailToGetElbowExceptionMessage, ExceptionTranslations.FailToGetElbowExceptionTranslation)]
         private double GetBoundingWidthOfRightElbow(MEPCurve curve, MEPCurveConnectOptions options)
         {
             // A test elbow is placed at the origin only to measure it; finally deletes it whether
@@ -228,7 +228,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
                 if (connectors.Count != 2)
                 {
-                    throw new Exception("Fail to get a valid elbow");
+                    throw new Exception(ExceptionMessages.FailToGetElbowExceptionMessage);
                 }
 
                 // Angle of the turn between the two connector axes; for a 90 degree elbow it is
@@ -253,7 +253,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
             }
         }
 
-        [TaskDialogTranslationExceptionHandler(typeof(Exception), "Fail to get a valid tee", "没有找到合适的三通")]
+        [TaskDialogTranslationExceptionHandler(typeof(Exception), ExceptionMessages.FailToGetTeeExceptionMessage, ExceptionTranslations.FailToGetTeeExceptionTranslation)]
         private double GetBoundingWidthOfRightTee(MEPCurve mainCurve, MEPCurve branchCurve, MEPCurveConnectOptions options)
         {
             FamilyInstance tee = null;
@@ -268,7 +268,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
                 if (connectors.Count != 3)
                 {
-                    throw new Exception("Fail to get a valid tee");
+                    throw new Exception(ExceptionMessages.FailToGetTeeExceptionMessage);
                 }
 
                 // The two main connectors are the pair with parallel axes; the branch is the third
@@ -281,7 +281,7 @@ namespace Braletor.Galrovio.Revit.Connectors.Base
 
                 if (mainTeeConnectorPair == null || teeBranch == null)
                 {
-                    throw new Exception("Fail to get a valid tee");
+                    throw new Exception(ExceptionMessages.FailToGetTeeExceptionMessage);
                 }
 
                 var mainTeeConnector1 = mainTeeConnectorPair.Item1.CoordinateSystem.BasisZ.AngleTo(mainTeeConnectorPair.Item2.CoordinateSystem.BasisZ) < Math.PI / 2
