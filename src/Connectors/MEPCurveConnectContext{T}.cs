@@ -25,9 +25,9 @@ namespace Braletor.Galrovio.Revit.Connectors
         /// </summary>
         internal double Angle => _angle ?? (_angle = DirectionFromJoint1.AngleTo(DirectionFromJoint2)).Value;
 
-        internal T Curve1 { get; }
+        internal new T Curve1 { get; }
 
-        internal T Curve2 { get; }
+        internal new T Curve2 { get; }
 
         /// <summary>
         /// Unit vector from the joint toward the near end of curve 1, falling back to zero when
